@@ -495,7 +495,7 @@ namespace iFlyDotNet
             string txtrst = "";
             try
             {
-                
+                sess_id = iFlyTTS.Ptr2Str(ASRDll.QISRSessionBegin(System.String.Empty, sess_param, ref retc));
                 #region 读取文件给音频数据
                 if (File.Exists(inFile) == false)
                     throw new Exception("文件" + inFile + "不存在！");
