@@ -177,6 +177,7 @@ namespace DazzleUI2.Demo
             this.helpFrame.Navigate(new Uri("pages/HelpPage.xaml", UriKind.Relative));
             this.pdfFrame.Navigate(new Uri("pages/PdfPage.xaml", UriKind.Relative));
             this.recordFrame.Navigate(new Uri("pages/HYLYPage.xaml", UriKind.Relative));
+            this.toolFrame.Navigate(new Uri("pages/ToolPage.xaml", UriKind.Relative));
 
             this.tabControl.SelectedIndex = Settings.Default.tabControlIndex;
             this.Verification();

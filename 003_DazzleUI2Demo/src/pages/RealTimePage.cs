@@ -44,6 +44,10 @@ namespace DazzleUI2.Demo.pages
 
         private iFlyISR isr;//定义
 
+        // 与 LYZXPage 内置引擎相同的引擎参数
+        private string login_params = "appid = YOUR_APPID, work_dir = .";
+        private string session_begin_params = "sub = iat, domain = iat, language = zh_cn, accent = mandarin, sample_rate = 16000, result_type = plain, result_encoding = gb2312";
+
         private int t;
 
         RealTimeViewModel rtvm;
@@ -58,6 +62,10 @@ namespace DazzleUI2.Demo.pages
 
             rtvm = new RealTimeViewModel();
             this.DataContext = rtvm;
+
+            // 录音设备列表，下标即 WaveIn 的设备号
+            for (int i = 0; i < NAudio.Wave.WaveIn.DeviceCount; i++)
+                CaptureDevicesCBox.Items.Add(NAudio.Wave.WaveIn.GetCapabilities(i).ProductName);
 
 
 
@@ -367,8 +375,30 @@ namespace DazzleUI2.Demo.pages
         }
 
 
+        private void startBtn_Click(object sender, RoutedEventArgs e)
+        {
+            if (!IsHasRight() || (isr != null && isr.voice_flag))
+                return;
+            try
+            {
+                // 未选设备时用 0 号设备
+                isr = new iFlyISR(login_params, session_begin_params, Math.Max(CaptureDevicesCBox.SelectedIndex, 0));
+                isr.DataArrived += Asr_DataAvailable;
+                isr.RecRunning += Rec_DataAvailable;
+                isr.RecEpStates += Voice_control;
+                isr.ISREnd += Isr_ISREnd;
+                isr.iatStart();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("出错了" + ex.Message);
+            }
+        }
+
         private void stopBtn_Click(object sender, RoutedEventArgs e)
         {
+            if (isr != null)
+                isr.iatStop();
             Action action = () =>
             {
                 // Waits five seconds on a worker thread so late results can arrive before the
