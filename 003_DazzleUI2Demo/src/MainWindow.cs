@@ -26,7 +26,6 @@ using System.Windows.Threading;
 using WebSocket4Net;
 using WPF.DazzleUI2.Controls;
 using selbevexDub.model;
-using selbevexESSTools.util;
 using ixteRa.Pages;
 
 

@@ -1,7 +1,8 @@
 /*
- * Stand-in for the native recognition engine dll\msc4asr.dll that iFlyDotNet.iFlyISR calls.
- * Not the real engine: it exports the QISR calls the wrapper makes, with the same signatures,
- * and hands the recognition on to pocketsphinx (Debian's libpocketsphinx with the
+ * Stand-in for the native recognition engine dll\msc4asr.dll that iFlyDotNet.iFlyISR calls,
+ * and for Win32Project2.dll!speech_to_text that 003's LYZXPage calls (one WAV file in, its
+ * text out). Not the real engine: it exports the QISR calls the wrapper makes, with the same
+ * signatures, and hands the recognition on to pocketsphinx (Debian's libpocketsphinx with the
  * pocketsphinx-en-us model, 16 kHz 16-bit mono PCM). The endpoint state comes from
  * pocketsphinx's in-speech flag; the result is the text pocketsphinx recognises from the
  * audio written to the session. One engine, one open session at a time.
@@ -20,6 +21,7 @@
 #define MSP_ERROR_INVALID_HANDLE 10108
 #define MSP_ERROR_NOT_INIT 10111
 
+#define ISR_AUDIO_SAMPLE_CONTINUE 2
 #define ISR_AUDIO_SAMPLE_LAST 4
 #define ISR_EP_LOOKING_FOR_SPEECH 0
 #define ISR_EP_IN_SPEECH 1
@@ -187,4 +189,50 @@ int QISRFini(void)
     config = NULL;
     in_session = 0;
     return MSP_SUCCESS;
+}
+
+/* Recognises a 16 kHz 16-bit mono WAV file in one session: begins it with the session
+ * parameters (the login parameters are the engine's configs), writes the file's data chunk,
+ * ends it and returns the text; "" when the engine, the file or the session fails. */
+const char *speech_to_text(const char *login_params, const char *session_begin_params, const char *filePath)
+{
+    static char text[4096];
+    unsigned char buf[8192], hdr[12];
+    unsigned int size = 0;
+    int err = 0, ep, rec, status;
+    const char *sid, *r;
+    FILE *f;
+    text[0] = '\0';
+    if (QISRInit(login_params) != MSP_SUCCESS || (f = fopen(filePath, "rb")) == NULL)
+        return text;
+    if (fread(hdr, 1, 12, f) == 12 && memcmp(hdr, "RIFF", 4) == 0 && memcmp(hdr + 8, "WAVE", 4) == 0)
+    {
+        /* chunks: 4-byte id and little-endian size, until "data" */
+        while (fread(hdr, 1, 8, f) == 8)
+        {
+            size = hdr[4] | hdr[5] << 8 | hdr[6] << 16 | (unsigned int)hdr[7] << 24;
+            if (memcmp(hdr, "data", 4) == 0)
+                break;
+            fseek(f, size + (size & 1), SEEK_CUR);
+            size = 0;
+        }
+    }
+    sid = size > 0 ? QISRSessionBegin(NULL, session_begin_params, &err) : NULL;
+    if (sid != NULL)
+    {
+        size_t n;
+        do
+        {
+            n = fread(buf, 1, size < sizeof buf ? size : sizeof buf, f);
+            size -= n;
+            status = n == 0 || size == 0 ? ISR_AUDIO_SAMPLE_LAST : ISR_AUDIO_SAMPLE_CONTINUE;
+            if (QISRAudioWrite(sid, buf, n, status, &ep, &rec) != MSP_SUCCESS)
+                break;
+        } while (status != ISR_AUDIO_SAMPLE_LAST);
+        r = QISRGetResult(sid, &rec, 0, &err);
+        snprintf(text, sizeof text, "%s", r != NULL ? r : "");
+        QISRSessionEnd(sid, NULL);
+    }
+    fclose(f);
+    return text;
 }
