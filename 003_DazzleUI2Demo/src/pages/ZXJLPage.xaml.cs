@@ -1,6 +1,5 @@
 using DazzleUI2.Demo.alibaba;
 using DazzleUI2.Demo.alibaba.api;
-using DazzleUI2.Demo.alibaba.common;
 using DazzleUI2.Demo.Model;
 using DazzleUI2.Demo.util;
 using DazzleUI2.Demo.config;

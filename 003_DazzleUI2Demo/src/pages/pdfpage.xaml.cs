@@ -2,7 +2,6 @@ using DazzleUI2.Demo.config;
 using DazzleUI2.Demo.ifly.ocr;
 using DazzleUI2.Demo.ifly.ocr.model;
 using DazzleUI2.Demo.Model;
-using DazzleUI2.Demo.trans;
 using DazzleUI2.Demo.util;
 using DazzleUI2.Demo.window;
 using DocumentFormat.OpenXml.Packaging;

@@ -38,6 +38,3 @@ namespace DazzleUI2.Demo.alibaba.api
         }
     }
 }
-
-// ZXJLPage imports this namespace; nothing is taken from it.
-namespace DazzleUI2.Demo.alibaba.common { }
