@@ -234,7 +234,7 @@ namespace com.milefen.msp.cpdb.lfasr.@event
                         // apart from a successful merge.
                         break;
                     }
-                    if (@event.getType().getValue() == EventType.fmv.getValue())
+                    if (@event.getType().getValue() == EventType.LFASR_FILE_DATA_CONTENT.getValue())
                     {
                         HttpWorker httpWorker = new HttpWorker();
                         string text = httpWorker.handle(@event);
