@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using DazzleUI2.Demo.alibaba.api;
 using DazzleUI2.Demo.tencent;
 using DazzleUI2.Demo.tencent.service;
@@ -12,14 +11,13 @@ namespace Tests
 {
     /// <summary>
     /// Recharge cards and Tencent signing as the program calls them, against the backend stand-in
-    /// (stubs/servers, at the program's App.config address), which refuses everything.
+    /// (stubs/servers), which refuses everything.
     /// </summary>
-    public class BackendTests
+    public class BackendTests : IClassFixture<StandInServer>
     {
-        static BackendTests()
+        public BackendTests(StandInServer server)
         {
-            // The test host reads its own config, so take the address from the program's exe.config.
-            ApiUtil.SERVER_URL = ConfigurationManager.OpenExeConfiguration(typeof(ApiUtil).Assembly.Location).AppSettings.Settings["SERVER_URL"].Value;
+            ApiUtil.SERVER_URL = "http://127.0.0.1:" + server.Port + "/backend";
         }
 
         [Fact]

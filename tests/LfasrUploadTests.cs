@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Concurrent;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -35,32 +33,16 @@ namespace Tests
         [Fact]
         public void UploadJob_AgainstStandIn_MergesInputOnceAndDropsResumeFile()
         {
-            int port = FreePort();
-            // tests/bin/<configuration>/net48 -> stubs/servers/bin/<configuration>/net10.0
-            string bin = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\');
-            string dll = Path.GetFullPath(Path.Combine(bin, "../../../../stubs/servers/bin", Path.GetFileName(Path.GetDirectoryName(bin)), "net10.0/servers.dll"));
-            var lines = new ConcurrentQueue<string>();
-            var start = new ProcessStartInfo("dotnet", $"\"{dll}\" {port} \"{dir}/service\"") { UseShellExecute = false, RedirectStandardOutput = true };
-            using (Process server = Process.Start(start))
+            using (var server = new StandInServer(Path.Combine(dir, "service")))
             {
-                server.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Enqueue(e.Data); };
-                server.BeginOutputReadLine();
-                try
-                {
-                    Assert.True(SpinWait.SpinUntil(() => lines.Any(l => l.StartsWith("listening")), 30000), "stand-in did not start");
-                    PointAt(port);
-                    string input = MakeFile(25000);
-                    Upload(new UploadParams("app", "key", "task1", new java.io.File(input)), 1000);
+                PointAt(server.Port);
+                string input = MakeFile(25000);
+                Upload(new UploadParams("app", "key", "task1", new java.io.File(input)), 1000);
 
-                    Assert.Equal(File.ReadAllBytes(input), File.ReadAllBytes(Path.Combine(dir, "service/lfasr/task1")));
-                    SpinWait.SpinUntil(() => lines.Any(l => l.StartsWith("merge task1")), 5000);
-                    Assert.Single(lines, l => l.StartsWith("merge task1"));
-                    Assert.False(File.Exists(Path.Combine(LfasrClientImp.SERV_STORE_PATH_VAL, "task1.dat")));
-                }
-                finally
-                {
-                    server.Kill();
-                }
+                Assert.Equal(File.ReadAllBytes(input), File.ReadAllBytes(Path.Combine(dir, "service/lfasr/task1")));
+                SpinWait.SpinUntil(() => server.Lines.Any(l => l.StartsWith("merge task1")), 5000);
+                Assert.Single(server.Lines, l => l.StartsWith("merge task1"));
+                Assert.False(File.Exists(Path.Combine(LfasrClientImp.SERV_STORE_PATH_VAL, "task1.dat")));
             }
         }
 
@@ -120,15 +102,6 @@ namespace Tests
             Assert.True(upload.Wait(TimeSpan.FromSeconds(60)), "upload did not finish");
         }
 
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         static void PointAt(int port)
         {
             string service = "http://127.0.0.1:" + port + "/lfasr/";
@@ -148,7 +121,7 @@ namespace Tests
             public FakeService(Func<string, int, string> answer)
             {
                 this.answer = answer;
-                int port = FreePort();
+                int port = StandInServer.FreePort();
                 listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
                 listener.Start();
                 PointAt(port);
