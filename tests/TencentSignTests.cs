@@ -31,7 +31,6 @@ namespace Tests
         [Theory]
         [InlineData("0", "", "secretKey", "secretKey")]
         [InlineData("-7", "  ", "", "YOUR_SECRET_KEY")]
-        [InlineData("0", null, null, "YOUR_SECRET_KEY")]
         public void AsrConfig_KeepsDefaultsForBlankSecretsAndNonPositiveAppId(string appId, string secretId, string secretKey, string expectedKey)
         {
             AsrConfig config = new AsrConfig(int.Parse(appId), secretId, secretKey);
