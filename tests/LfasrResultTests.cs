@@ -26,11 +26,7 @@ namespace Tests
             Process.Start("ffmpeg", "-loglevel error -f s16le -ar 16000 -ac 1 -i /usr/share/pocketsphinx/test/data/goforward.raw " + wav).WaitForExit();
             using (var server = new StandInServer(Path.Combine(dir, "service")))
             {
-                string service = "http://127.0.0.1:" + server.Port + "/lfasr/";
-                LfasrClientImp.SERV_UPLOAD_URL_VAL = service + "upload";
-                LfasrClientImp.SERV_MERGE_URL_VAL = service + "merge";
-                LfasrClientImp.SERV_PROGRESS_URL_VAL = service + "getProgress";
-                LfasrClientImp.SERV_RESULT_URL_VAL = service + "getResult";
+                LfasrUploadTests.PointAt(server.Port);
                 LfasrClientImp.SERV_STORE_PATH_VAL = Path.Combine(dir, "store");
                 new UploadThread(new UploadParams("app", "key", "task", new java.io.File(wav)), 10240).run();
 

@@ -102,7 +102,7 @@ namespace Tests
             Assert.True(upload.Wait(TimeSpan.FromSeconds(60)), "upload did not finish");
         }
 
-        static void PointAt(int port)
+        internal static void PointAt(int port)
         {
             string service = "http://127.0.0.1:" + port + "/lfasr/";
             LfasrClientImp.SERV_UPLOAD_URL_VAL = service + "upload";
