@@ -25,9 +25,6 @@ namespace s2t_expert.ifly.model
     public class Result
     {
         public int sn { get; set; }
-        public bool ls { get; set; }
-        public int bg { get; set; }
-        public int ed { get; set; }
         public string pgs { get; set; }
         public int[] rg { get; set; }
         public Ws[] ws { get; set; }
@@ -36,9 +33,6 @@ namespace s2t_expert.ifly.model
         {
             Text text = new Text();
             text.sn = sn;
-            text.ls = ls;
-            text.bg = bg;
-            text.ed = ed;
             text.pgs = pgs;
             text.rg = rg;
             text.text = string.Concat(ws.Select(w => w.cw[0].w));
@@ -48,22 +42,17 @@ namespace s2t_expert.ifly.model
 
     public class Ws
     {
-        public int bg { get; set; }
         public Cw[] cw { get; set; }
     }
 
     public class Cw
     {
-        public int sc { get; set; }
         public string w { get; set; }
     }
 
     public class Text
     {
         public int sn { get; set; }
-        public bool ls { get; set; }
-        public int bg { get; set; }
-        public int ed { get; set; }
         public string pgs { get; set; }
         public int[] rg { get; set; }
         public string text { get; set; }
