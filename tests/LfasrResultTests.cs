@@ -1,18 +1,22 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using System.Threading;
+using aliyun_api_gateway_sdk.Util;
 using com.milefen.msp.cpdb.lfasr.client;
 using com.milefen.msp.cpdb.lfasr.model;
 using com.milefen.msp.cpdb.lfasr.worker;
 using DazzleUI2.Demo.ifly;
 using DazzleUI2.Demo.util;
+using UIShell.WpfShellPlugin;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>
-    /// ZXJLPage's long-audio results: LfasrSDKUtil asks the service (stand-in) for a task uploaded by 002.
+    /// ZXJLPage's long-audio results: LfasrSDKUtil asks the service (stand-in) for a task uploaded by 002,
+    /// and OperateSaveFile writes them on either route.
     /// </summary>
     [Collection("lfasr")]
     public class LfasrResultTests
@@ -37,6 +41,45 @@ namespace Tests
 
                 vfi.Taskid = "other";
                 Assert.StartsWith("fail", LfasrSDKUtil.GetS2TResult(vfi, false));
+            }
+        }
+
+        [Fact]
+        public void SaveResult_TrialKeepsFirstFiveMinutesOnBothRoutes()
+        {
+            string data = "[{\"bg\":\"1000\",\"ed\":\"3000\",\"onebest\":\"early\"},{\"bg\":\"301000\",\"ed\":\"303000\",\"onebest\":\"late\"}]";
+            VoiceFileInfo vfi = new VoiceFileInfo { Path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".wav"), LfasrType = "LFASR_STANDARD_RECORDED_AUDIO" };
+            // The subtitle file's name as OperateSaveFile.srtPath builds it.
+            StringBuilder srt = new StringBuilder(AppDomain.CurrentDomain.BaseDirectory + "temp\\" + MessageDigestUtil.Base64AndMD5(vfi.Path));
+            foreach (char c in Path.GetInvalidFileNameChars())
+                srt.Replace(c.ToString(), string.Empty);
+            string srtFile = srt + "-字幕.srt";
+            string Saved(Action save)
+            {
+                save();
+                return File.ReadAllText(srtFile);
+            }
+            bool registered = DazzleUI2.Demo.Properties.Settings.Default.isRegistered;
+            try
+            {
+                DazzleUI2.Demo.Properties.Settings.Default.isRegistered = false;
+                foreach (string text in new[] { Saved(() => OperateSaveFile.saveResult(data, vfi, false)), Saved(() => OperateSaveFile.saveResult20(data, vfi)) })
+                {
+                    Assert.Contains("early", text);
+                    Assert.DoesNotContain("late", text);
+                    Assert.EndsWith("-----------未注册版为您试转前5分钟---------\r\n\r\n", text);
+                }
+                DazzleUI2.Demo.Properties.Settings.Default.isRegistered = true;
+                foreach (string text in new[] { Saved(() => OperateSaveFile.saveResult(data, vfi, true)), Saved(() => OperateSaveFile.saveResult20(data, vfi)) })
+                {
+                    Assert.EndsWith("early\r\n\r\n2\r\n00:05:01,000 --> 00:05:03,000\r\nlate\r\n\r\n", text);
+                }
+            }
+            finally
+            {
+                DazzleUI2.Demo.Properties.Settings.Default.isRegistered = registered;
+                File.Delete(srtFile);
+                File.Delete(vfi.Path + "-文稿-转写结果.doc");
             }
         }
     }

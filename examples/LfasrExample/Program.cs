@@ -31,8 +31,8 @@ class Program
             }
             var status = (ProgressStatus)JSON.parseObject(progress.getData(), ikvm.@internal.ClassLiteral<ProgressStatus>.Value);
             Console.WriteLine("progress: " + status.getStatus() + " " + status.getDesc());
-            // The stand-in's codes: 0 uploading, 1 recognising, 2 done, negative failed.
-            if (status.getStatus() == 2 || status.getStatus() < 0)
+            // The service's codes: 0 uploading, 2 recognising after the merge, 9 result ready, negative failed.
+            if (status.getStatus() == 9 || status.getStatus() < 0)
             {
                 break;
             }

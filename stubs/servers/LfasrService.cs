@@ -1,8 +1,8 @@
 // Stand-in for the long-audio transcription service that 002 (com.milefen.msp.cpdb.lfasr) talks to.
 // Keeps each task's slices as files, merges them in slice-id order into <folder>/<task id> on merge,
-// reports progress, and makes the result by running pocketsphinx on the merged audio (converted to
-// 16 kHz mono with ffmpeg): a JSON array of sentences {bg, ed (ms), onebest}. Every answer is a
-// model.Message as JSON: ok 0 = accepted.
+// reports the service's progress codes (9 = result ready), and makes the result by running
+// pocketsphinx on the merged audio (converted to 16 kHz mono with ffmpeg): a JSON array of sentences
+// {bg, ed (ms), onebest}. Every answer is a model.Message as JSON: ok 0 = accepted.
 // Request signatures (app_id, ts, signa) are not checked.
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -10,8 +10,8 @@ using System.Text.Json;
 
 sealed class LfasrService(string folder)
 {
-    // Progress status codes in the data of getProgress.
-    const int Uploading = 0, Recognising = 1, Done = 2, Failed = -1;
+    // The service's progress status codes in the data of getProgress: 2 after the merge, 9 once the result is ready.
+    const int Uploading = 0, Recognising = 2, Done = 9, Failed = -1;
 
     sealed class LfasrTask
     {

@@ -10,8 +10,8 @@ namespace DazzleUI2.Demo.ifly
     /// </summary>
     public static class LfasrSDKUtil
     {
-        /// <summary>服务的进度码：0 上传中，1 转写中，2 完成，负数失败</summary>
-        private const int DONE = 2;
+        /// <summary>服务的进度码：0 上传中，2 合并后转写中，9 结果已就绪，负数失败</summary>
+        private const int DONE = 9;
 
         /// <summary>
         /// 以记录中的 appid、secret_key 查询任务 Taskid：失败返回 "fail..."，未完成返回 "progressing"，

@@ -81,11 +81,11 @@ namespace UIShell.WpfShellPlugin
         }
 
         /// <summary>
-        /// 去语气词或分词的任务的结果，项的格式相同，整篇写出。
+        /// 去语气词或分词的任务的结果，项的格式相同；未注册版同样只留前5分钟并加上提示。
         /// </summary>
         public static void saveResult20(string data, VoiceFileInfo vfi)
         {
-            saveResult(vfi.Path, JsonConvert.DeserializeObject<List<DataResult>>(data), vfi.LfasrType);
+            saveResult(data, vfi, DazzleUI2.Demo.Properties.Settings.Default.isRegistered);
         }
 
         /// <summary>
