@@ -78,25 +78,11 @@ sealed class LfasrService(string folder)
 
     static void Recognise(LfasrTask task, string merged)
     {
-        var wav = merged + ".16k.wav";
         try
         {
-            Run("ffmpeg", ["-y", "-loglevel", "error", "-i", merged, "-ar", "16000", "-ac", "1", "-f", "wav", wav]);
-            // Each utterance: its text, then its words with times in seconds from <s> to </s>.
             var items = new List<object>();
-            string text = "", bg = "0";
-            foreach (var line in Run("pocketsphinx_continuous", ["-infile", wav, "-time", "yes", "-logfn", "/dev/null"])
-                         .Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
-            {
-                var f = line.Split(' ');
-                if (f[0] == "<s>") bg = Ms(f[1]);
-                else if (f[0] == "</s>" && text != "")
-                {
-                    items.Add(new { bg, ed = Ms(f[2]), onebest = text });
-                    text = "";
-                }
-                else if (f.Length != 4 || !double.TryParse(f[1], System.Globalization.CultureInfo.InvariantCulture, out _)) text = line;
-            }
+            foreach (var (bg, ed, text) in Sentences(merged, merged + ".16k.wav"))
+                items.Add(new { bg = bg.ToString(), ed = ed.ToString(), onebest = text });
             task.Result = JsonSerializer.Serialize(items);
             (task.Desc, task.Status) = ("done", Done);
         }
@@ -104,13 +90,40 @@ sealed class LfasrService(string folder)
         {
             (task.Desc, task.Status) = ("recognition failed: " + e.Message, Failed);
         }
+    }
+
+    // The sentences pocketsphinx recognises in the audio at input (a file or a link, which ffmpeg
+    // converts to 16 kHz mono in wav first), times in ms. Also used by the file-transcription stand-ins.
+    internal static List<(int Bg, int Ed, string Text)> Sentences(string input, string wav)
+    {
+        try
+        {
+            Run("ffmpeg", ["-y", "-loglevel", "error", "-i", input, "-ar", "16000", "-ac", "1", "-f", "wav", wav]);
+            // Each utterance: its text, then its words with times in seconds from <s> to </s>.
+            var items = new List<(int, int, string)>();
+            string text = "";
+            int bg = 0;
+            foreach (var line in Run("pocketsphinx_continuous", ["-infile", wav, "-time", "yes", "-logfn", "/dev/null"])
+                         .Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+            {
+                var f = line.Split(' ');
+                if (f[0] == "<s>") bg = Ms(f[1]);
+                else if (f[0] == "</s>" && text != "")
+                {
+                    items.Add((bg, Ms(f[2]), text));
+                    text = "";
+                }
+                else if (f.Length != 4 || !double.TryParse(f[1], System.Globalization.CultureInfo.InvariantCulture, out _)) text = line;
+            }
+            return items;
+        }
         finally
         {
             File.Delete(wav);
         }
     }
 
-    static string Ms(string seconds) => ((int)(double.Parse(seconds, System.Globalization.CultureInfo.InvariantCulture) * 1000)).ToString();
+    static int Ms(string seconds) => (int)(double.Parse(seconds, System.Globalization.CultureInfo.InvariantCulture) * 1000);
 
     static string Run(string program, string[] arguments)
     {

@@ -14,7 +14,7 @@ namespace MyTask.baidu
     /// </summary>
     public static class AudioFileTranslate
     {
-        static readonly string url = ConfigurationManager.AppSettings["baidu_url"] ?? "";
+        internal static string url = ConfigurationManager.AppSettings["baidu_url"] ?? "";
         static readonly string apiKey = ConfigurationManager.AppSettings["baidu_api_key"] ?? "";
         static readonly string secretKey = ConfigurationManager.AppSettings["baidu_secret_key"] ?? "";
         static string token;

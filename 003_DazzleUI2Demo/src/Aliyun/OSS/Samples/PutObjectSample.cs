@@ -20,12 +20,15 @@ namespace Aliyun.OSS.Samples
     /// </summary>
     public static class PutObjectSample
     {
-        static readonly string endpoint = ConfigurationManager.AppSettings["oss_endpoint"] ?? "";
+        /// <summary>
+        /// 存储空间的地址（App.config 的 oss_url，真实服务为 https://&lt;bucket&gt;.&lt;endpoint&gt;），上传、删除和签名地址都用它
+        /// </summary>
+        internal static string bucketUrl = ConfigurationManager.AppSettings["oss_url"] ?? "";
         static readonly string bucketName = ConfigurationManager.AppSettings["oss_bucket"] ?? "";
         static readonly string accessKeyId = ConfigurationManager.AppSettings["ali_access_key_id"] ?? "";
         static readonly string accessKeySecret = ConfigurationManager.AppSettings["ali_access_key_secret"] ?? "";
-        static readonly string nlsUrl = ConfigurationManager.AppSettings["ali_filetrans_url"] ?? "";
-        static readonly string lfasrUrl = ConfigurationManager.AppSettings["lfasr_url"] ?? "";
+        internal static string nlsUrl = ConfigurationManager.AppSettings["ali_filetrans_url"] ?? "";
+        internal static string lfasrUrl = ConfigurationManager.AppSettings["lfasr_url"] ?? "";
         static readonly string lfasrAppId = ConfigurationManager.AppSettings["lfasr_appid"] ?? "";
         static readonly string lfasrSecretKey = ConfigurationManager.AppSettings["lfasr_secret_key"] ?? "";
 
@@ -49,7 +52,7 @@ namespace Aliyun.OSS.Samples
         {
             string expires = ((long)(DateTime.UtcNow.AddHours(1) - new DateTime(1970, 1, 1)).TotalSeconds).ToString();
             string signature = Sign(accessKeySecret, "GET\n\n\n" + expires + "\n/" + bucketName + "/" + key);
-            return new Uri("https://" + bucketName + "." + endpoint + "/" + key + "?OSSAccessKeyId=" + accessKeyId + "&Expires=" + expires + "&Signature=" + Uri.EscapeDataString(signature));
+            return new Uri(bucketUrl + "/" + key + "?OSSAccessKeyId=" + accessKeyId + "&Expires=" + expires + "&Signature=" + Uri.EscapeDataString(signature));
         }
 
         internal static void OssRequest(string method, string key, Stream body, IDictionary<string, string> metadata)
@@ -58,7 +61,7 @@ namespace Aliyun.OSS.Samples
             string type = body == null ? "" : "application/octet-stream";
             var meta = (metadata ?? new Dictionary<string, string>()).Select(m => new KeyValuePair<string, string>("x-oss-meta-" + m.Key.ToLower(), m.Value)).OrderBy(m => m.Key, StringComparer.Ordinal).ToList();
             string toSign = method + "\n\n" + type + "\n" + now.ToString("r") + "\n" + string.Concat(meta.Select(m => m.Key + ":" + m.Value + "\n")) + "/" + bucketName + "/" + key;
-            Http(method, "https://" + bucketName + "." + endpoint + "/" + key, body, req =>
+            Http(method, bucketUrl + "/" + key, body, req =>
             {
                 req.Date = now;
                 if (body != null) req.ContentType = type;
