@@ -98,9 +98,13 @@ namespace WpfSplit
             run(string.Format("-i \"{0}\" -vn {1} \"{2}\"", src, codec, dst));
         }
 
-        /// <summary>截取 start 到 end 的一段；copy 为 true 时不重新编码（源与目标格式相同时更快）</summary>
+        /// <summary>截取 start 到 end 的一段；copy 为 true 且源与目标格式（扩展名）相同时不重新编码，否则按目标格式重新编码</summary>
         public static void GetSegment(string src, string dst, TimeSpan start, TimeSpan end, bool copy)
         {
+            if (!string.Equals(Path.GetExtension(src), Path.GetExtension(dst), StringComparison.OrdinalIgnoreCase))
+            {
+                copy = false;
+            }
             run(string.Format("-i \"{0}\" -ss {1} -t {2} -vn{3} \"{4}\"", src, seconds(start), seconds(end - start), copy ? " -acodec copy" : "", dst));
         }
     }

@@ -238,6 +238,11 @@ namespace DazzleUI2.Demo.pages
                 }
             }
             #endregion
+            // ResamplerOne and upload write under "temp", relative to the current directory.
+            if (!System.IO.Directory.Exists("temp"))
+            {
+                System.IO.Directory.CreateDirectory("temp");
+            }
             chooseFileBtn.IsEnabled = false;
             translateBtn.IsEnabled = false;
             msgTb.Visibility = Visibility.Visible;
@@ -785,6 +790,11 @@ namespace DazzleUI2.Demo.pages
                         FFmpegUtil.GetSegment(voiceFileInfo.tempPath, before, st, ed, true);
                         string ossjo = Aliyun.OSS.Samples.PutObjectSample.PutObjectWithHeader(before, null);
                         loobi.Add(ossjo);
+                        // Unregistered users get only the first five minutes, so no piece follows that cut.
+                        if (!Settings.Default.isRegistered && ed.CompareTo(TimeSpan.FromMinutes(5)) >= 0)
+                        {
+                            break;
+                        }
                     }
                     // ossid holds the uploaded object names joined with ';' in time order.
                     // sendFile, getResult and deleteOss all split on ';' and rely on that order.
