@@ -54,6 +54,10 @@ namespace DazzleUI2.Demo.pages
 
         SubtitlesWindow subtitlesWindow;
 
+        // 勾选录音时本次会话的录音设备和 wav 文件
+        private NAudio.Wave.WaveIn waveIn;
+        private NAudio.Wave.WaveFileWriter waveWriter;
+
 
         public RealTimePage()
         {
@@ -67,6 +71,8 @@ namespace DazzleUI2.Demo.pages
             for (int i = 0; i < NAudio.Wave.WaveIn.DeviceCount; i++)
                 CaptureDevicesCBox.Items.Add(NAudio.Wave.WaveIn.GetCapabilities(i).ProductName);
 
+            // 语音文件列表显示 _li
+            listView.ItemsSource = _li;
 
 
         }
@@ -133,6 +139,12 @@ namespace DazzleUI2.Demo.pages
                 if ("。".Equals(e.result))
                     nihaoTest.Text += "\r\n";
                 richTextBox.ScrollToEnd();
+                try
+                {
+                    // 字幕出错不影响转写
+                    ShowSubtitles(nihaoTest.Text);
+                }
+                catch { }
 
 
 
@@ -196,12 +208,13 @@ namespace DazzleUI2.Demo.pages
 
                 // 获取临时文件夹位置
                 resultPath = Path.Combine(Path.GetTempPath(), "SelbeVexAudio");
-                // A user-chosen folder from the settings replaces the temp folder; the folder is
-                // not created here, so a missing one fails at the FileStream.
+                // A user-chosen folder from the settings replaces the temp folder; a missing folder
+                // is created before the files are written.
                 if (ConfigMy.GetSettings().Myself)
                 {
                     resultPath = ConfigMy.GetSettings().Path;
                 }
+                Directory.CreateDirectory(resultPath);
                 resultFile = Path.Combine(resultPath, docName);
                 // The .txt name is derived by replacing ".doc", so both files share one base name.
                 FileStream nrresultFile = new FileStream(Path.Combine(resultPath, docName.Replace(".doc", ".txt")), FileMode.Create);
@@ -388,6 +401,28 @@ namespace DazzleUI2.Demo.pages
                 isr.RecEpStates += Voice_control;
                 isr.ISREnd += Isr_ISREnd;
                 isr.iatStart();
+                // 每次开始转写计一次试用
+                Properties.Settings.Default.s2tNum += 1;
+                Properties.Settings.Default.Save();
+                rtvm.CurrentFileName = null;
+                if (isRecordCBox.IsChecked == true)
+                {
+                    // 录音存到结果文件夹，转写结果与它同名
+                    var resultPath = Path.Combine(Path.GetTempPath(), "SelbeVexAudio");
+                    if (ConfigMy.GetSettings().Myself)
+                    {
+                        resultPath = ConfigMy.GetSettings().Path;
+                    }
+                    Directory.CreateDirectory(resultPath);
+                    rtvm.CurrentFileName = string.Format("SelbeVexAudio {0:yyy-MM-dd HH-mm-ss}.wav", DateTime.Now);
+                    // 与 iFlyISR 相同的 16 kHz 16 位单声道
+                    waveWriter = new NAudio.Wave.WaveFileWriter(Path.Combine(resultPath, rtvm.CurrentFileName), new NAudio.Wave.WaveFormat(16000, 16, 1));
+                    waveIn = new NAudio.Wave.WaveIn();
+                    waveIn.DeviceNumber = Math.Max(CaptureDevicesCBox.SelectedIndex, 0);
+                    waveIn.WaveFormat = waveWriter.WaveFormat;
+                    waveIn.DataAvailable += WaveIn_DataAvailable;
+                    waveIn.StartRecording();
+                }
             }
             catch (Exception ex)
             {
@@ -395,10 +430,28 @@ namespace DazzleUI2.Demo.pages
             }
         }
 
+        private void WaveIn_DataAvailable(object sender, NAudio.Wave.WaveInEventArgs e)
+        {
+            waveWriter.Write(e.Buffer, 0, e.BytesRecorded);
+        }
+
         private void stopBtn_Click(object sender, RoutedEventArgs e)
         {
             if (isr != null)
                 isr.iatStop();
+            if (waveIn != null)
+            {
+                // 停止录音，关闭 wav 文件并加入语音文件列表
+                waveIn.StopRecording();
+                waveIn.Dispose();
+                waveIn = null;
+                VoiceFileInfo vfi = new VoiceFileInfo();
+                vfi.Path = waveWriter.Filename;
+                vfi.Name = rtvm.CurrentFileName;
+                waveWriter.Dispose();
+                waveWriter = null;
+                _li.Add(vfi);
+            }
             Action action = () =>
             {
                 // Waits five seconds on a worker thread so late results can arrive before the
