@@ -1192,7 +1192,7 @@ FileMode.Append);
             AsrConfig asrConfig = new AsrConfig(Int32.Parse(appId), secretId, "secretKey");
             SpeechRecognitionRequest SpeechRecognitionRequest1 = new SpeechRecognitionRequest(engineModelType_);
             HttpUtilTencent httpUtilTencent = new HttpUtilTencent(asrConfig, SpeechRecognitionRequest1);
-            while (fileLen > 0)
+            while (fileLen >= 0)
             {
                 System.Threading.Thread.Sleep(200);
                 fs.Position = fileSeek;
