@@ -13,6 +13,7 @@ app.Urls.Add($"http://127.0.0.1:{port}");
 
 new LfasrService(Path.Combine(dataDir, "lfasr")).Map(app);
 Servers.Backend.Map(app);
+Servers.OcrService.Map(app);
 
 app.Lifetime.ApplicationStarted.Register(() => Console.WriteLine($"listening on 127.0.0.1:{port}, data in {dataDir}"));
 app.Run();

@@ -30,7 +30,7 @@ namespace DazzleUI2.Demo.config
         public static int CHUNCKED_SIZE = 1280;
 
         /// <summary>Pages per part when a PDF is split before conversion.</summary>
-        public static int pdf2wordPages = 10;
+        public static int pdf2wordPages = 3;
 
         private static readonly string settingsFile = AppDomain.CurrentDomain.BaseDirectory + "settings.json";
         private static OutputSettings settings;

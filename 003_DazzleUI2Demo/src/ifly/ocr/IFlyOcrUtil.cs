@@ -49,7 +49,7 @@ namespace DazzleUI2.Demo.ifly.ocr
                 throw new Exception(reply["code"] + " " + reply["desc"]);
             }
             Data data = new Data();
-            data.dataStr = string.Join(Environment.NewLine, reply.SelectTokens("data.block[*].line[*]")
+            data.dataStr = string.Join("\r\n\r\n", reply.SelectTokens("data.block[*].line[*]")
                 .Select(l => string.Concat(l.SelectTokens("word[*].content").Select(w => (string)w))));
             return data;
         }

@@ -61,7 +61,8 @@ namespace system.convert
                     {
                         var sheet = wb.CreateSheet(p.ToString());
                         int r = 0;
-                        foreach (Table table in new BasicExtractionAlgorithm().Extract(ObjectExtractor.Extract(doc, p)))
+                        PageArea page = ObjectExtractor.Extract(doc, p);
+                        foreach (Table table in new BasicExtractionAlgorithm(page.VerticalRulings).Extract(page))
                         {
                             foreach (var cells in table.Rows)
                             {
