@@ -4,6 +4,7 @@
 //   /oss/*  object storage (ObjectStorage.cs); /transcriptions, /v2/api/*, /oauth/2.0/token and
 //   /rpc/2.0/aasr/v1/*  the Aliyun, iFly v2 and Baidu file transcription of 003's recording
 //   transcription 2 (AliyunFileTrans.cs, IFlyLfasrV2.cs, BaiduAasr.cs).
+//   /ocr/general, /ocr/handwriting  the OCR service of 003's OCR and PDF pages (OcrService.cs).
 // Usage: servers <port> <data folder>
 var port = int.Parse(args[0]);
 var dataDir = Path.GetFullPath(args[1]);
@@ -20,6 +21,7 @@ new ObjectStorage(Path.Combine(dataDir, "oss")).Map(app);
 new AliyunFileTrans(Path.Combine(dataDir, "ali")).Map(app);
 new IFlyLfasrV2(Path.Combine(dataDir, "iflyv2")).Map(app);
 new BaiduAasr(Path.Combine(dataDir, "baidu")).Map(app);
+Servers.OcrService.Map(app);
 
 app.Lifetime.ApplicationStarted.Register(() => Console.WriteLine($"listening on 127.0.0.1:{port}, data in {dataDir}"));
 app.Run();
