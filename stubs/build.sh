@@ -5,4 +5,4 @@ cd "$(dirname "$0")"
 mkdir -p bin
 gcc -shared -fPIC -O2 -DMODELDIR="\"$(pkg-config --variable=modeldir pocketsphinx)\"" \
     -o bin/libmsc4asr.so msc4asr/msc4asr.c $(pkg-config --cflags --libs pocketsphinx)
-gcc -shared -fPIC -O2 -o bin/libwinmm.so winmm/winmm.c
+gcc -shared -fPIC -O2 -o bin/libwinmm.so winmm/winmm.c -lpthread

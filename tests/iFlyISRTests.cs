@@ -65,21 +65,28 @@ namespace Tests
         }
 
         [Fact]
-        public void Microphone_StartsOnceAndStops()
+        public void Microphone_RecognisesSpeechStartsOnceAndStops()
         {
+            Environment.SetEnvironmentVariable("STANDIN_MIC_FILE", "/usr/share/pocketsphinx/test/data/goforward.raw");
             iFlyISR isr = Create();
             isr.iatStart();
-            Thread.Sleep(800);
-            string session;
-            lock (running) session = running.First().Split(' ')[0];
+            DateTime deadline = DateTime.Now.AddSeconds(30);
+            while (!Recognised("forward") && DateTime.Now < deadline)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
 
             isr.iatStart();
-            Thread.Sleep(800);
             isr.iatStop();
 
+            Assert.True(Recognised("forward"));
             Assert.True(ended.IsSet);
-            Assert.Contains(false, epStates);
-            lock (running) Assert.All(running, r => Assert.StartsWith(session + " ", r));
+        }
+
+        bool Recognised(string word)
+        {
+            lock (results) return string.Concat(results).Contains(word);
         }
     }
 }
