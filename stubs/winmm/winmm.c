@@ -8,8 +8,9 @@
  * message MM_WIM_DATA posted to the window, wParam the device handle, lParam the WAVEHDR. Under
  * Mono that window is a Mono WinForms handle, so the message is posted with Mono's own
  * System.Windows.Forms.XplatUI.PostMessage through Mono's embedding API (the mono executable
- * exports it), in the application domain that opened the device. waveInStop and waveInReset stop the delivery; waveInReset drops the buffers not
- * yet returned. Each open handle is a device of its own, reading the file from its start.
+ * exports it), in the application domain that opened the device. waveInStop and waveInReset
+ * stop the delivery; waveInReset drops the buffers not yet returned. Each open handle is a
+ * device of its own, reading the file from its start.
  *
  * Build: gcc -shared -fPIC -o libwinmm.so winmm.c -lpthread
  */
