@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using DazzleUI2.Demo.ifly.ocr;
 using DazzleUI2.Demo.ifly.ocr.model;
+using DocumentFormat.OpenXml.Packaging;
 using NPOI.XWPF.UserModel;
 using UIShell.WpfShellPlugin;
 using Xunit;
@@ -33,10 +34,11 @@ namespace Tests
             string notImage = image + ".txt";
             File.WriteAllText(notImage, "not an image");
 
+            Data data;
             using (var server = new StandInServer())
             {
                 OcrGeneralRequest.ocr_general_url = "http://127.0.0.1:" + server.Port + "/ocr/general";
-                Data data = IFlyOcrUtil.parse(OcrGeneralRequest.Headers(image));
+                data = IFlyOcrUtil.parse(OcrGeneralRequest.Headers(image));
                 OperateSaveFile.save2File(image, data.dataStr);
                 Assert.StartsWith("10107 ", Assert.Throws<Exception>(() => IFlyOcrUtil.parse(OcrGeneralRequest.Headers(notImage))).Message);
             }
@@ -44,6 +46,19 @@ namespace Tests
             {
                 Assert.Equal(new[] { "1、识别结果", "Hello world", "Second line here" }, new XWPFDocument(fs).Paragraphs.Select(p => p.Text));
             }
+
+            // PdfPage's image branch: one page after another through AppendPage2File.
+            foreach (string ext in new[] { ".docx", ".txt" })
+            {
+                OperateSaveFile.CreateFile(image + ext);
+                OperateSaveFile.AppendPage2File(image + ext, data.dataStr);
+                OperateSaveFile.AppendPage2File(image + ext, data.dataStr);
+            }
+            using (var doc = WordprocessingDocument.Open(image + ".docx", false))
+            {
+                Assert.Equal(new[] { "Hello world", "Second line here", "Hello world", "Second line here" }, doc.MainDocumentPart.Document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.Text>().Select(t => t.Text));
+            }
+            Assert.Contains("Second line here\r\n\r\nHello world", File.ReadAllText(image + ".txt"));
         }
     }
 }

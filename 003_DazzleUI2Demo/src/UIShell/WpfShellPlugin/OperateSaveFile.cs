@@ -157,13 +157,14 @@ namespace UIShell.WpfShellPlugin
             }
         }
 
-        /// <summary>一页识别文字追加到 CreateFile 建的结果文件；xlsx 每段一行</summary>
+        /// <summary>一页识别文字追加到 CreateFile 建的结果文件；xlsx 每段一行，docx 和 txt 的每页以空行结束</summary>
         public static void AppendPage2File(string path, string text)
         {
             string ext = Path.GetExtension(path).ToLower();
             if (ext == ".docx")
             {
-                WordUtil.appendPageDocX(path, text);
+                // appendPageDocX 不写最后一段之后的部分，每段都须以 "\r\n\r\n" 结束
+                WordUtil.appendPageDocX(path, text + "\r\n\r\n");
             }
             else if (ext == ".doc")
             {
@@ -185,7 +186,7 @@ namespace UIShell.WpfShellPlugin
             }
             else
             {
-                File.AppendAllText(path, text);
+                File.AppendAllText(path, text + "\r\n\r\n");
             }
         }
 
