@@ -1,9 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Text;
 using System.Threading;
-using aliyun_api_gateway_sdk.Util;
 using com.milefen.msp.cpdb.lfasr.client;
 using com.milefen.msp.cpdb.lfasr.model;
 using com.milefen.msp.cpdb.lfasr.worker;
@@ -49,11 +47,7 @@ namespace Tests
         {
             string data = "[{\"bg\":\"1000\",\"ed\":\"3000\",\"onebest\":\"early\"},{\"bg\":\"301000\",\"ed\":\"303000\",\"onebest\":\"late\"}]";
             VoiceFileInfo vfi = new VoiceFileInfo { Path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".wav"), LfasrType = "LFASR_STANDARD_RECORDED_AUDIO" };
-            // The subtitle file's name as OperateSaveFile.srtPath builds it.
-            StringBuilder srt = new StringBuilder(AppDomain.CurrentDomain.BaseDirectory + "temp\\" + MessageDigestUtil.Base64AndMD5(vfi.Path));
-            foreach (char c in Path.GetInvalidFileNameChars())
-                srt.Replace(c.ToString(), string.Empty);
-            string srtFile = srt + "-字幕.srt";
+            string srtFile = OperateSaveFile.srtPath(vfi.Path);
             string Saved(Action save)
             {
                 save();

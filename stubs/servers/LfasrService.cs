@@ -125,7 +125,7 @@ sealed class LfasrService(string folder)
 
     static int Ms(string seconds) => (int)(double.Parse(seconds, System.Globalization.CultureInfo.InvariantCulture) * 1000);
 
-    static string Run(string program, string[] arguments)
+    internal static string Run(string program, string[] arguments)
     {
         var start = new ProcessStartInfo(program) { RedirectStandardOutput = true, RedirectStandardError = true };
         foreach (var a in arguments) start.ArgumentList.Add(a);

@@ -5,8 +5,6 @@
 // {"code":"0","desc":"success","data":{"block":[{"type":"text","line":[{"word":[{"content":...}]}]}]}}.
 // An image tesseract can't read gets the service's error answer (code not "0", desc says why).
 // Request signatures (X-Appid, X-CurTime, X-CheckSum) are not checked.
-using System.Diagnostics;
-using System.Text;
 using System.Text.Json;
 
 namespace Servers;
@@ -38,24 +36,23 @@ static class OcrService
             return Reply("10106", "invalid parameter: " + e.Message);
         }
         var file = Path.GetTempFileName();
+        string text;
         try
         {
             await File.WriteAllBytesAsync(file, image);
-            var start = new ProcessStartInfo("tesseract") { RedirectStandardOutput = true, RedirectStandardError = true, StandardOutputEncoding = Encoding.UTF8 };
-            foreach (var a in new[] { file, "stdout", "-l", language }) start.ArgumentList.Add(a);
-            using var p = Process.Start(start)!;
-            var errors = p.StandardError.ReadToEndAsync();
-            var text = await p.StandardOutput.ReadToEndAsync();
-            await p.WaitForExitAsync();
-            if (p.ExitCode != 0) return Reply("10107", "image could not be read: " + (await errors).Trim());
-            var lines = text.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
-                .Select(line => new { word = new[] { new { content = line } } });
-            Console.WriteLine($"ocr {request.Path} {language} {image.Length} bytes");
-            return Reply("0", "success", new { block = new[] { new { type = "text", line = lines.ToArray() } } });
+            text = LfasrService.Run("tesseract", [file, "stdout", "-l", language]);
+        }
+        catch (Exception e)
+        {
+            return Reply("10107", "image could not be read: " + e.Message);
         }
         finally
         {
             File.Delete(file);
         }
+        var lines = text.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+            .Select(line => new { word = new[] { new { content = line } } });
+        Console.WriteLine($"ocr {request.Path} {language} {image.Length} bytes");
+        return Reply("0", "success", new { block = new[] { new { type = "text", line = lines.ToArray() } } });
     }
 }

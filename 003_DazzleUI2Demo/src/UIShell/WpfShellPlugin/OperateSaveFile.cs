@@ -29,7 +29,7 @@ namespace UIShell.WpfShellPlugin
         /// EditWindow 读取的字幕文件名，与 ReadDataResult/saveSrt2File 的拼法相同：整串去掉非法文件名字符，
         /// 目录分隔符也在内，所以文件落在工作目录下
         /// </summary>
-        private static string srtPath(string path)
+        internal static string srtPath(string path)
         {
             StringBuilder sbd = new StringBuilder(AppDomain.CurrentDomain.BaseDirectory + "temp\\" + MessageDigestUtil.Base64AndMD5(path));
             foreach (var c in Path.GetInvalidFileNameChars())
