@@ -22,14 +22,17 @@ namespace Tests
         readonly ManualResetEventSlim ended = new ManualResetEventSlim();
         readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
 
-        iFlyISR Create()
+        iFlyISR Create(bool stateEvents = true)
         {
             Directory.CreateDirectory(dir);
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             iFlyISR isr = new iFlyISR("appid = test", SessionParams, 0);
             isr.DataArrived += (s, e) => { lock (results) results.Add(e.result); };
-            isr.RecRunning += (s, e) => { lock (running) running.Add(e.result); };
-            isr.RecEpStates += (s, e) => { lock (epStates) epStates.Add(e.result); };
+            if (stateEvents)
+            {
+                isr.RecRunning += (s, e) => { lock (running) running.Add(e.result); };
+                isr.RecEpStates += (s, e) => { lock (epStates) epStates.Add(e.result); };
+            }
             isr.ISREnd += (s, e) => ended.Set();
             return isr;
         }
@@ -82,6 +85,31 @@ namespace Tests
 
             Assert.True(Recognised("forward"));
             Assert.True(ended.IsSet);
+        }
+
+        [Fact]
+        public void Microphone_WithoutStateSubscribers_StopRecodingEndsPolling()
+        {
+            Environment.SetEnvironmentVariable("STANDIN_MIC_FILE", "/usr/share/pocketsphinx/test/data/goforward.raw");
+            iFlyISR isr = Create(stateEvents: false);
+            isr.iatStart();
+            DateTime deadline = DateTime.Now.AddSeconds(30);
+            while (!Recognised("forward") && DateTime.Now < deadline)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+
+            // The polling thread has ended the recognised session and begun the next one.
+            Thread.Sleep(1000);
+            isr.StopRecoding();
+            isr.RecRunning += (s, e) => { lock (running) running.Add(e.result); };
+            Thread.Sleep(1000);
+
+            Assert.True(Recognised("forward"));
+            Assert.True(ended.IsSet);
+            Assert.False(isr.voice_flag);
+            lock (running) Assert.Empty(running);
         }
 
         bool Recognised(string word)

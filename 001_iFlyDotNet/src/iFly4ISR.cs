@@ -240,7 +240,6 @@ namespace iFlyDotNet
             wis.WaveFormat = pcmconfig;
             wis.BufferMilliseconds = 500;
             // Bytes in one 500 ms capture buffer at 16 kHz, 16-bit mono: 16000 * 2 * 0.5 = 16000.
-            // Every microphone write reports this length to the engine.
             bytelength = (uint)(samplerate * (bits / 8) * (wis.BufferMilliseconds / 1000.0f)); //计算得到音频数量
 
             // The engine is initialised once per instance. A nonzero code is thrown with its
@@ -283,7 +282,11 @@ namespace iFlyDotNet
                 sess_id = iFlyTTS.Ptr2Str(ASRDll.QISRSessionBegin(System.String.Empty, sess_param, ref errorCode));
 
                 if (errorCode != 0)
+                {
+                    wis.DataAvailable -= new EventHandler<WaveInEventArgs>(wis_DataAvailable);
+                    wis.StopRecording();
                     throw new Exception("QISRSessionBegin失败，错误代码:" + ((ErrorCode)errorCode).ToString("G"));
+                }
                 voice_flag = true;
 
                 satecheck = new Thread(StateCheck);
@@ -303,7 +306,7 @@ namespace iFlyDotNet
                 satecheck.Abort();
                 Console.WriteLine("iatstop...");
                 int retc = ASRDll.QISRSessionEnd(sess_id, System.String.Empty);
-                ISREnd(this, new EventArgs());
+                ISREnd?.Invoke(this, new EventArgs());
                 // A new delegate for the same method removes the handler that iatStart added.
                 wis.DataAvailable -= new EventHandler<WaveInEventArgs>(wis_DataAvailable);
                 wis.StopRecording();
@@ -317,8 +320,8 @@ namespace iFlyDotNet
             {
                 // Every pass reports whether the endpoint detector is past its initial state.
                 // Subscribers receive this about every 300 ms.
-                if (Ep_status != EpStatus.ISR_EP_NULL) RecEpStates(this, new RecEpStatesEventArgs(true));
-                else RecEpStates(this, new RecEpStatesEventArgs(false));
+                if (Ep_status != EpStatus.ISR_EP_NULL) RecEpStates?.Invoke(this, new RecEpStatesEventArgs(true));
+                else RecEpStates?.Invoke(this, new RecEpStatesEventArgs(false));
 
                 if ((Ep_status == EpStatus.ISR_EP_AFTER_SPEECH) || (Ep_status == EpStatus.ISR_EP_TIMEOUT))
                 {
@@ -339,7 +342,7 @@ namespace iFlyDotNet
                             if (rstptrnew != IntPtr.Zero)
                             {
                                 string rstr = iFlyTTS.Ptr2Str(rstptrnew);
-                                DataArrived(this, new DataArrivedEventArgs(rstr));
+                                DataArrived?.Invoke(this, new DataArrivedEventArgs(rstr));
                                 Console.WriteLine("frome state check thread: " + rstr);
 
                             }
@@ -395,7 +398,7 @@ namespace iFlyDotNet
                 Thread.Sleep(300);
                 // RecRunning carries a status text with session id, states and list size on every
                 // pass.
-                RecRunning(this, new DataArrivedEventArgs(String.Format("ssid:{0} epstate:{1} recstate:{2} audiolist:<{3}>", sess_id, Ep_status, Rec_status, audiolist.Count)));
+                RecRunning?.Invoke(this, new DataArrivedEventArgs(String.Format("ssid:{0} epstate:{1} recstate:{2} audiolist:<{3}>", sess_id, Ep_status, Rec_status, audiolist.Count)));
 
             }
         }
@@ -438,7 +441,7 @@ namespace iFlyDotNet
                 }
                 Thread.Sleep(waitTime);
                 Console.WriteLine(String.Format("{0} {1} ", Ep_status, Rec_status));
-                RecRunning(this, new DataArrivedEventArgs(String.Format("{0} {1}", Ep_status, Rec_status)));
+                RecRunning?.Invoke(this, new DataArrivedEventArgs(String.Format("{0} {1}", Ep_status, Rec_status)));
             }
 
 
@@ -449,6 +452,14 @@ namespace iFlyDotNet
         /// </summary>
         public void StopRecoding()
         {
+            // StateCheck and the microphone handler are stopped first, as in iatStop, so neither
+            // uses the engine after the shutdown below.
+            if (satecheck != null && satecheck.IsAlive)
+            {
+                satecheck.Abort();
+            }
+            wis.DataAvailable -= new EventHandler<WaveInEventArgs>(wis_DataAvailable);
+            voice_flag = false;
             wis.StopRecording();//停止采集音频数据
             AudioStatus asit = AudioStatus.ISR_AUDIO_SAMPLE_LAST;
             EpStatus es = EpStatus.ISR_EP_NULL;
@@ -468,17 +479,16 @@ namespace iFlyDotNet
                 if (rstptr != IntPtr.Zero)
                 {
                     string rst = iFlyTTS.Ptr2Str(rstptr);
-                    DataArrived(this , new DataArrivedEventArgs(rst));
+                    DataArrived?.Invoke(this , new DataArrivedEventArgs(rst));
                     Console.WriteLine("传完音频后返回结果！-->" + rst);
                 }
                 Thread.Sleep(200);
             } while (!(rstrs == RecogStatus.ISR_REC_STATUS_SPEECH_COMPLETE));
             retc = ASRDll.QISRSessionEnd(sess_id, String.Empty);//关闭会话线程
-            // After this shutdown, QISRInit is called again only by StateCheck or by a new
-            // instance's constructor.
+            // After this shutdown, QISRInit is called again only by a new instance's constructor.
             retc = ASRDll.QISRFini();
 
-           ISREnd(this, new EventArgs());//输出： ISR过程结束  
+           ISREnd?.Invoke(this, new EventArgs());//输出： ISR过程结束  
         }
 
 
@@ -534,6 +544,7 @@ namespace iFlyDotNet
                     if (retc != 0)
                     {
                         fs.Close();
+                        Marshal.FreeHGlobal(fsptr);
                         throw new Exception("QISRAudioWrite err,errCode=" + ((ErrorCode)retc).ToString("G"));
                     }
                     // A partial result is fetched only when the write reports that one is ready.
@@ -544,7 +555,7 @@ namespace iFlyDotNet
                         if (rstptrnew != IntPtr.Zero)
                         {
                             string rstr = iFlyTTS.Ptr2Str(rstptrnew);
-                            DataArrived(this, new DataArrivedEventArgs(rstr));
+                            DataArrived?.Invoke(this, new DataArrivedEventArgs(rstr));
                             txtrst += rstr;
                             Console.WriteLine("返回部分结果！:" + rstr);
 
@@ -563,10 +574,10 @@ namespace iFlyDotNet
                 asit = AudioStatus.ISR_AUDIO_SAMPLE_LAST;
                 // This write marks the end of the audio. After it, the loop below only polls for
                 // results.
-                retc = ASRDll.QISRAudioWrite(sess_id, fsptr, 1, asit, ref es, ref rs);
+                retc = ASRDll.QISRAudioWrite(sess_id, IntPtr.Zero, 0, asit, ref es, ref rs);
+                Marshal.FreeHGlobal(fsptr);
                 if (retc != 0) throw new Exception("QISRAudioWrite write last audio err,errCode=" + ((ErrorCode)retc).ToString("G"));
 
-                Marshal.FreeHGlobal(fsptr);
                 int c1 = 0;
                 while (true)
                 {
@@ -574,7 +585,7 @@ namespace iFlyDotNet
                     if (rstptr != IntPtr.Zero)
                     {
                         string rst = iFlyTTS.Ptr2Str(rstptr);
-                        DataArrived(this, new DataArrivedEventArgs(rst));
+                        DataArrived?.Invoke(this, new DataArrivedEventArgs(rst));
 
                         txtrst += rst;
 
@@ -607,7 +618,7 @@ namespace iFlyDotNet
                 retc = ASRDll.QISRSessionEnd(sess_id, String.Empty);//关闭会话线程
                 retc = ASRDll.QISRFini();
 
-                ISREnd(this , new EventArgs());//输出： ISR过程结束
+                ISREnd?.Invoke(this , new EventArgs());//输出： ISR过程结束
             }
         }
 
@@ -624,7 +635,7 @@ namespace iFlyDotNet
                 if (rstptr != IntPtr.Zero)
                 {
                     string rst = iFlyTTS.Ptr2Str(rstptr);
-                    DataArrived(this, new DataArrivedEventArgs(rst));
+                    DataArrived?.Invoke(this, new DataArrivedEventArgs(rst));
                     Console.WriteLine(rst);
                 }
             }
@@ -647,15 +658,15 @@ namespace iFlyDotNet
             // end of speech is detected, buffers are dropped until StateCheck resets the state.
             if (Ep_status == EpStatus.ISR_EP_NULL)
             {
-                retc = ASRDll.QISRAudioWrite(sess_id, wfc, bytelength, AudioStatus.ISR_AUDIO_SAMPLE_FIRST, ref Ep_status, ref Rec_status);
+                retc = ASRDll.QISRAudioWrite(sess_id, wfc, (uint)e.BytesRecorded, AudioStatus.ISR_AUDIO_SAMPLE_FIRST, ref Ep_status, ref Rec_status);
             }
             else if (Ep_status == EpStatus.ISR_EP_LOOKING_FOR_SPEECH)
             {
-                retc = ASRDll.QISRAudioWrite(sess_id, wfc, bytelength, AudioStatus.ISR_AUDIO_SAMPLE_CONTINUE, ref Ep_status, ref Rec_status);
+                retc = ASRDll.QISRAudioWrite(sess_id, wfc, (uint)e.BytesRecorded, AudioStatus.ISR_AUDIO_SAMPLE_CONTINUE, ref Ep_status, ref Rec_status);
             }
             else if (Ep_status == EpStatus.ISR_EP_IN_SPEECH)
             {
-                retc = ASRDll.QISRAudioWrite(sess_id, wfc, bytelength, AudioStatus.ISR_AUDIO_SAMPLE_CONTINUE, ref Ep_status, ref Rec_status);
+                retc = ASRDll.QISRAudioWrite(sess_id, wfc, (uint)e.BytesRecorded, AudioStatus.ISR_AUDIO_SAMPLE_CONTINUE, ref Ep_status, ref Rec_status);
             }
 
             // The unmanaged copy is released as soon as the write call returns. Each buffer gets
