@@ -62,6 +62,17 @@ namespace Tests
         }
 
         [Fact]
+        public void MoreSlicesThanQueuePlaces_EachRefusedOnce_UploadCompletes()
+        {
+            using (var service = new FakeService((request, seen) => request != "merge" && seen == 0 ? "{\"ok\":\"-1\"}" : Ok))
+            {
+                Upload(new UploadParams("app", "key", "task4", new java.io.File(MakeFile(12000))), 10);
+
+                Assert.Equal(2 * 1200 + 1, service.Requests.Count);
+            }
+        }
+
+        [Fact]
         public void Resume_SlicesInResumeSetAreNotSentAgain()
         {
             using (var service = new FakeService((request, seen) => Ok))

@@ -182,7 +182,18 @@ namespace java.util.concurrent
         public bool equals(object o) { return Equals(o); }
         public int hashCode() { return GetHashCode(); }
         public java.util.Iterator iterator() { throw NotCalled(); }
-        public bool offer(object e) { throw NotCalled(); }
+        public bool offer(object e)
+        {
+            if (e == null) throw new NullReferenceException();
+            lock (items)
+            {
+                if (items.Count == capacity) return false;
+                items.Enqueue(e);
+                Monitor.PulseAll(items);
+                return true;
+            }
+        }
+
         public object remove() { throw NotCalled(); }
         public object poll() { throw NotCalled(); }
         public object element() { throw NotCalled(); }

@@ -4,6 +4,7 @@ using java.util.concurrent;
 using ikvm.@internal;
 using IKVM.Attributes;
 using IKVM.Runtime;
+using System.Runtime.CompilerServices;
 using org.apache.log4j;
 using com.alibaba.fastjson;
 using com.milefen.msp.cpdb.lfasr.client;
@@ -47,8 +48,8 @@ namespace com.milefen.msp.cpdb.lfasr.@event
         })]
         public virtual void addEvent(Event @event)
         {
-            // put blocks while the queue holds 1024 events. A worker re-queuing a failed event can
-            // therefore stall if the queue is full and every other worker is doing the same.
+            // put blocks while the queue holds 1024 events. Workers re-queue a failed event with
+            // requeueEvent instead, which never blocks.
             try
             {
                 this.queue.put(@event);
@@ -67,10 +68,25 @@ namespace com.milefen.msp.cpdb.lfasr.@event
             162,
             115
         })]
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public virtual void modifySliceHM(string slice_id, bool @bool)
         {
             int num = @bool ? 1 : 0;
             this.slice_hm.put(slice_id, java.lang.Boolean.valueOf(num != 0));
+        }
+
+        /// <summary>
+        /// Queues a failed event again without waiting: the queue is emptied only by the workers, so
+        /// a worker blocked on a full queue would wait forever. When the queue is full the event is
+        /// handed back for the worker to send again itself.
+        /// </summary>
+        public virtual Event requeueEvent(Event @event)
+        {
+            if (this.queue.offer(@event))
+            {
+                return null;
+            }
+            return @event;
         }
 
         [LineNumberTable(new byte[]
@@ -147,6 +163,7 @@ namespace com.milefen.msp.cpdb.lfasr.@event
             232,
             77
         })]
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public virtual bool isSendAll()
         {
             int num = 1;
@@ -221,12 +238,18 @@ namespace com.milefen.msp.cpdb.lfasr.@event
             })]
             public virtual void run()
             {
+                // An event that the full queue could not take back is sent again by this worker.
+                Event retry = null;
                 for (;;)
                 {
-                    Event @event;
+                    Event @event = retry;
+                    retry = null;
                     try
                     {
-                        @event = (Event)this.handler.queue.take();
+                        if (@event == null)
+                        {
+                            @event = (Event)this.handler.queue.take();
+                        }
                     }
                     catch (InterruptedException)
                     {
@@ -258,8 +281,9 @@ namespace com.milefen.msp.cpdb.lfasr.@event
                                 sliceID
                             }));
                             // An unparsable reply is treated like a rejected slice: the same event
-                            // goes back to the end of the queue with no retry limit or delay.
-                            this.handler.addEvent(@event);
+                            // goes back to the end of the queue, or straight to this worker when the
+                            // queue is full, with no retry limit or delay.
+                            retry = this.handler.requeueEvent(@event);
                             continue;
                         }
                         // ok == 0 means the service accepted the slice.
@@ -289,7 +313,7 @@ namespace com.milefen.msp.cpdb.lfasr.@event
                         }
                         else
                         {
-                            this.handler.addEvent(@event);
+                            retry = this.handler.requeueEvent(@event);
                             EventHandler.LOGGER.warn(java.lang.String.format("task_id:%s, slice_id:%s send fail...try again...", new object[]
                             {
                                 @event.getParams().getTaskId(),
@@ -321,7 +345,7 @@ namespace com.milefen.msp.cpdb.lfasr.@event
                             {
                                 throw;
                             }
-                            this.handler.addEvent(@event);
+                            retry = this.handler.requeueEvent(@event);
                             EventHandler.LOGGER.warn(java.lang.String.format("task_id:%s send meger fail...try again....", new object[]
                             {
                                 @event.getParams().getTaskId()
@@ -342,8 +366,8 @@ namespace com.milefen.msp.cpdb.lfasr.@event
                             break;
                         }
                         // A rejected merge is queued again and retried by whichever worker takes
-                        // it next.
-                        this.handler.addEvent(@event);
+                        // it next, or by this worker when the queue is full.
+                        retry = this.handler.requeueEvent(@event);
                         EventHandler.LOGGER.warn(java.lang.String.format("task_id:%s send meger fail...try again....", new object[]
                         {
                             @event.getParams().getTaskId()

@@ -28,9 +28,15 @@ namespace com.milefen.msp.cpdb.lfasr.worker
                 ChannelFileReader channelFileReader = new ChannelFileReader(@params.getFile(), file_piece_size);
 
                 SliceWorker worker = new SliceWorker(@params, file_piece_size, false, new java.util.HashMap());
-                worker.sliceFile(channelFileReader);
-                // The reader is closed once slicing returns; if slicing throws, it is left open.
-                channelFileReader.close();
+                try
+                {
+                    worker.sliceFile(channelFileReader);
+                }
+                finally
+                {
+                    // The reader is closed once slicing returns or throws.
+                    channelFileReader.close();
+                }
 
                 bool sendAll = worker.getEventHandler().isSendAll();
                 // Polls every 50 ms until the handler reports every piece sent; there is no
@@ -50,11 +56,13 @@ namespace com.milefen.msp.cpdb.lfasr.worker
 
                     try
                     {
-                        // An interrupted sleep is swallowed so polling simply continues.
                         java.lang.Thread.sleep(50L);
                     }
-                    catch (Exception)
+                    catch (java.lang.InterruptedException)
                     {
+                        // An interrupt cancels the upload: the workers are stopped and polling ends.
+                        worker.getEventHandler().shutdownNow();
+                        break;
                     }
 
                     sendAll = worker.getEventHandler().isSendAll();
