@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using DazzleUI2.Demo.util;
 using DocumentFormat.OpenXml.Packaging;
@@ -27,6 +28,43 @@ namespace Tests
                 return doc.MainDocumentPart.Document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.Text>().Select(t => t.Text).ToArray();
         }
 
+        /// <summary>Repacks the file without compression, as some writers save it, so a rewrite of it comes out shorter.</summary>
+        void Store()
+        {
+            using (var from = new ZipArchive(new MemoryStream(File.ReadAllBytes(path))))
+            using (var to = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(File.Create(path)))
+            {
+                to.SetLevel(0);
+                foreach (var e in from.Entries)
+                {
+                    to.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry(e.FullName));
+                    using (var s = e.Open())
+                        s.CopyTo(to);
+                }
+            }
+        }
+
+        [Fact]
+        public void WordAppend4Ocr_ShorterRewrite_LeavesNoOldBytes()
+        {
+            WordUtil.WordWrite(path, "a");
+            Store();
+            WordUtil.WordAppend4Ocr(path, "b");
+
+            Assert.Equal(new[] { "1、转写结果", "a", "b" }, Texts());
+        }
+
+        [Fact]
+        public void AppendPageDoc_ShorterRewrite_LeavesNoOldBytes()
+        {
+            WordUtil.createDoc(path);
+            WordUtil.appendPageDoc(path, "a");
+            Store();
+            WordUtil.appendPageDoc(path, "b");
+
+            Assert.Equal(new[] { "a", "b" }, Texts());
+        }
+
         [Fact]
         public void WordWriteThenWordAppend4Ocr_GiveTitleAndBlocks()
         {
@@ -37,9 +75,9 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("a\r\n\r\nb", new[] { "a" })]
-        [InlineData("a\r\n\r\nb\r\n\r\n", new[] { "a", "b" })]
-        public void AppendPageDocX_DropsLastBlock(string page, string[] written)
+        [InlineData("a\r\n\r\nb", new[] { "a", "b" })]
+        [InlineData("a\r\n\r\nb\r\n\r\n", new[] { "a", "b", "" })]
+        public void AppendPageDocX_WritesEveryBlock(string page, string[] written)
         {
             WordUtil.createDocX(path);
             WordUtil.appendPageDocX(path, page);

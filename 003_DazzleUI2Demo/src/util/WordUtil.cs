@@ -117,9 +117,10 @@ namespace DazzleUI2.Demo.util
 
             }
             // The read handle allows only other readers, so it must be closed before the same path
-            // is opened for writing.
+            // is opened for writing. FileMode.Create truncates, so no bytes of a longer old package
+            // are left behind the new one.
             fs.Close();
-            var stream = new FileStream(path, FileMode.OpenOrCreate);
+            var stream = new FileStream(path, FileMode.Create);
             document.Write(stream);
             stream.Flush();
             stream.Close();
@@ -182,7 +183,7 @@ namespace DazzleUI2.Demo.util
 
             }
             fs.Close(); 
-            var stream = new FileStream(toPath, FileMode.OpenOrCreate);
+            var stream = new FileStream(toPath, FileMode.Create);
             document.Write(stream);
             stream.Flush();
             stream.Close(); 
@@ -199,10 +200,9 @@ namespace DazzleUI2.Demo.util
                 MainDocumentPart mainPart = myWordDocument.MainDocumentPart;
                 DocumentFormat.OpenXml.Wordprocessing.Paragraph para = mainPart.Document.Body.AppendChild(new DocumentFormat.OpenXml.Wordprocessing.Paragraph());
                 string[] strArray = Regex.Split(dataStr, "\r\n\r\n", RegexOptions.IgnoreCase);
-                // The last element of the split is never written. For "a\r\n\r\nb\r\n\r\n" that is
-                // the trailing empty string, so a and b are written. For "a\r\n\r\nb", only a is
-                // written.
-                for (int i = 0; i < strArray.Count()-1; i++)
+                // Every element of the split is written, the last one too: "a\r\n\r\nb" writes a
+                // and b.
+                for (int i = 0; i < strArray.Count(); i++)
                 {
                     string item = strArray[i];
                     Run para_run = para.AppendChild(new Run());

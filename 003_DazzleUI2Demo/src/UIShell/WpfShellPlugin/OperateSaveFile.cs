@@ -163,8 +163,7 @@ namespace UIShell.WpfShellPlugin
             string ext = Path.GetExtension(path).ToLower();
             if (ext == ".docx")
             {
-                // appendPageDocX 不写最后一段之后的部分，每段都须以 "\r\n\r\n" 结束
-                WordUtil.appendPageDocX(path, text + "\r\n\r\n");
+                WordUtil.appendPageDocX(path, text);
             }
             else if (ext == ".doc")
             {
