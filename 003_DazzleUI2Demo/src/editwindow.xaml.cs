@@ -69,7 +69,16 @@ namespace DazzleUI2.Demo
         /// <param name="e"></param>
         private void timeCycle(object sender, EventArgs e)
         {
-            save2File();
+            // An exception thrown in a timer tick is not caught anywhere else and ends the program,
+            // so a failed autosave is only logged; the next tick tries again.
+            try
+            {
+                save2File();
+            }
+            catch (Exception ee)
+            {
+                Console.WriteLine(ee.Message);
+            }
         }
         /// <summary>
         /// 界面初始化
@@ -94,13 +103,14 @@ namespace DazzleUI2.Demo
         /// </summary>
         private void InitContent()
         {
-            // Null means no subtitle file was found. Neither pane is filled in that case.
+            // Null means no subtitle file was found. The segment pane stays empty then, but the
+            // saved edit is still loaded, so autosave does not overwrite it with an empty document.
             _li = this.ReadDataResult();
             if(_li != null)
             {
                 this.ShowContent();
-                this.ShowContentRight();
             }
+            this.ShowContentRight();
         }
         /// <summary>
         /// 加载已经编辑的内容
@@ -155,15 +165,16 @@ namespace DazzleUI2.Demo
         /// <returns></returns>
         private List<DataResult> ReadDataResult()
         {
-            // The subtitle file name is the Base64-MD5 of the audio path with every invalid
-            // file-name character stripped from the whole string. Base64 output can contain '/'.
-            // saveSrt2File builds the same name, so both places must change together.
-            StringBuilder sbd = new StringBuilder(AppDomain.CurrentDomain.BaseDirectory + "temp\\" + MessageDigestUtil.Base64AndMD5(vfi.Path));
+            // The subtitle file is in the program's temp folder, named by the Base64-MD5 of the
+            // audio path with every invalid file-name character stripped from that name only.
+            // Base64 output can contain '/'. saveSrt2File and OperateSaveFile.srtPath build the
+            // same name, so all three places must change together.
+            StringBuilder sbd = new StringBuilder(MessageDigestUtil.Base64AndMD5(vfi.Path));
             foreach (var c in Path.GetInvalidFileNameChars())
             {
                 sbd.Replace(c.ToString(), string.Empty);
             }
-            string path = sbd.ToString() + "-字幕.srt";
+            string path = AppDomain.CurrentDomain.BaseDirectory + "temp\\" + sbd.ToString() + "-字幕.srt";
             if (!File.Exists(path))
             {
                 MessageBox.Show("没有可编辑的文档，该音频似乎尚未转写");
@@ -378,8 +389,8 @@ namespace DazzleUI2.Demo
         {
             try
             {
-                // Order is xaml, then txt, then srt. save2Txt swallows its own errors, so only
-                // xaml or srt failures reach the message.
+                // Order is xaml, then txt, then srt. A failure in any of them stops the rest and
+                // is shown instead of the success message.
                 this.save2File();          
                 this.save2Txt();
                 this.saveSrt2File();
@@ -436,7 +447,9 @@ namespace DazzleUI2.Demo
                 f.Close();
             }
             catch (Exception)
-            { }
+            {
+                throw;
+            }
         }
         /// <summary>
         /// 保存字幕文件
@@ -458,12 +471,12 @@ namespace DazzleUI2.Demo
                 tt = tt + dr.Onebest.TrimStart(splits).TrimEnd(splits) + "\r\n\r\n";
                 index++;
             }
-            StringBuilder sbd = new StringBuilder(AppDomain.CurrentDomain.BaseDirectory + "temp\\" + MessageDigestUtil.Base64AndMD5(vfi.Path));
+            StringBuilder sbd = new StringBuilder(MessageDigestUtil.Base64AndMD5(vfi.Path));
             foreach (var c in Path.GetInvalidFileNameChars())
             {
                 sbd.Replace(c.ToString(), string.Empty);
             }
-            string path = sbd.ToString() + "-字幕.srt";
+            string path = AppDomain.CurrentDomain.BaseDirectory + "temp\\" + sbd.ToString() + "-字幕.srt";
             System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding(true);
             // FileMode.Truncate needs the subtitle file to exist already. If it is missing, this
             // throws before anything is written, and saveBtn_Click shows the message.
@@ -807,7 +820,16 @@ namespace DazzleUI2.Demo
                 this.saveDataTimer.Stop();
                 this.saveDataTimer = null;
             }
-            save2File();
+            // As in the timer tick, an exception here would end the program; the user is told the
+            // edit was not saved.
+            try
+            {
+                save2File();
+            }
+            catch (Exception ee)
+            {
+                MessageBox.Show(ee.Message);
+            }
         }
 
         private void bntPrint_Click(object sender, RoutedEventArgs e)

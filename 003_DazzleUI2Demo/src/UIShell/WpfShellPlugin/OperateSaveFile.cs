@@ -26,17 +26,17 @@ namespace UIShell.WpfShellPlugin
         }
 
         /// <summary>
-        /// EditWindow 读取的字幕文件名，与 ReadDataResult/saveSrt2File 的拼法相同：整串去掉非法文件名字符，
-        /// 目录分隔符也在内，所以文件落在工作目录下
+        /// EditWindow 读取的字幕文件名，与 ReadDataResult/saveSrt2File 的拼法相同：程序目录下的 temp 文件夹里，
+        /// 只从文件名部分去掉非法文件名字符
         /// </summary>
         internal static string srtPath(string path)
         {
-            StringBuilder sbd = new StringBuilder(AppDomain.CurrentDomain.BaseDirectory + "temp\\" + MessageDigestUtil.Base64AndMD5(path));
+            StringBuilder sbd = new StringBuilder(MessageDigestUtil.Base64AndMD5(path));
             foreach (var c in Path.GetInvalidFileNameChars())
             {
                 sbd.Replace(c.ToString(), string.Empty);
             }
-            return sbd.ToString() + "-字幕.srt";
+            return AppDomain.CurrentDomain.BaseDirectory + "temp\\" + sbd.ToString() + "-字幕.srt";
         }
 
         /// <summary>
@@ -58,6 +58,8 @@ namespace UIShell.WpfShellPlugin
                 }
             }
             WordUtil.WordWrite(outPath(path) + "-文稿-转写结果.doc", string.Join("\r\n\r\n", doc));
+            // 程序目录下的 temp 文件夹不一定已建
+            Directory.CreateDirectory(Path.GetDirectoryName(srtPath(path)));
             File.WriteAllText(srtPath(path), srt.ToString(), new UTF8Encoding(true));
             if (ConfigMy.GetSettings().Srt)
             {
