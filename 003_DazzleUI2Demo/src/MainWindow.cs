@@ -535,6 +535,8 @@ namespace DazzleUI2.Demo
             }
             catch (Exception e)
             {
+                // The recorder may already be capturing; stop it so it is released.
+                this.Stop();
                 MessageBox.Show(e.Message);
             }
 

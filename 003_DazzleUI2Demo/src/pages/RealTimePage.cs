@@ -180,6 +180,7 @@ namespace DazzleUI2.Demo.pages
             {
                 StreamReader sr = new StreamReader(@"docTemplate.xml");
                 string demo = sr.ReadToEnd();
+                sr.Close();
 
                 string resultContent;
                 string resultPath;

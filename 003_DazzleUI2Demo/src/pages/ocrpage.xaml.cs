@@ -262,7 +262,9 @@ namespace DazzleUI2.Demo.pages
 
             this.progressGrid.Visibility = Visibility.Visible;
 
-            // Ticks every 100 ms. ShowProgress turns every 9 ticks into one shown second.
+            // Each run counts its own elapsed time from zero.
+            _PassedTS = TimeSpan.Zero;
+            // Ticks every 100 ms. ShowProgress turns every 10 ticks into one shown second.
             dispatcherTimer = new System.Windows.Threading.DispatcherTimer(DispatcherPriority.Render);
             dispatcherTimer.Tick += new EventHandler(ShowProgress);
             dispatcherTimer.Interval = new TimeSpan(0, 0, 0, 0, 100);
@@ -342,10 +344,10 @@ namespace DazzleUI2.Demo.pages
         /// </summary>
         private void ShowProgress(object sender, EventArgs e)
         {
-            // times runs from 0 to 8. The elapsed time only grows during the Loaded and S2Ting
-            // states. For example, 9 ticks of 100 ms add one second.
+            // times runs from 0 to 9. The elapsed time only grows during the Loaded and S2Ting
+            // states. For example, 10 ticks of 100 ms add one second.
             times++;
-            if (times >= 9)
+            if (times >= 10)
             {
                 times = 0;
                 if (_status == S2TStatus.Loaded || _status == S2TStatus.S2Ting)
@@ -479,7 +481,7 @@ namespace DazzleUI2.Demo.pages
 
             msgTb.Text = msg;
 
-            // The bar slides right by 3 for each tick, from 24 to 48, which gives a moving effect
+            // The bar slides right by 3 for each tick, from 24 to 51, which gives a moving effect
             // within the current step.
             progressImg.Margin = new Thickness(24 + times * 3, 0, 0, 0);
         }

@@ -240,6 +240,8 @@ namespace DazzleUI2.Demo.pages
             msgTb.Visibility = Visibility.Visible;
             msgTb.Text = "...";
             progressGrid.Visibility = Visibility.Visible;
+            // 每次转换从零计时
+            _PassedTS = TimeSpan.Zero;
             //能与UI线程一起工作的Timer，该连接速度会慢一些 
             dispatcherTimer = new DispatcherTimer(DispatcherPriority.Render);
             dispatcherTimer.Tick += new EventHandler(ShowProgress);
@@ -333,13 +335,13 @@ namespace DazzleUI2.Demo.pages
             return false;
         }
         /// <summary>
-        /// Runs every 100 ms; times counts 0 to 8 and resets on the ninth tick, so one second of
-        /// elapsed time is added about every 0.9 s of real time.
+        /// Runs every 100 ms; times counts 0 to 9 and resets on the tenth tick, so one second of
+        /// elapsed time is added every 1 s of real time.
         /// </summary>
         private void ShowProgress(object sender, EventArgs e)
         {
             times++;
-            if (times >= 9)
+            if (times >= 10)
             {
                 times = 0;
                 // Time accrues only while loading is done or the conversion is running, so the
@@ -441,7 +443,7 @@ namespace DazzleUI2.Demo.pages
                     break;
             }
             msgTb.Text = msg;
-            // The progress bar's left edge moves by 3 pixels per tick, from 24 to 48, and jumps
+            // The progress bar's left edge moves by 3 pixels per tick, from 24 to 51, and jumps
             // back when times resets.
             progressImg.Margin = new Thickness(24 + times * 3, 0, 0, 0);
         }
