@@ -399,12 +399,6 @@ namespace DazzleUI2.Demo.pages
             {
                 System.IO.Directory.CreateDirectory("temp");
             }
-            chooseFilesBtn.IsEnabled = false;
-            StartStopImage.Source = new BitmapImage(new Uri("pack://application:,,,/Skin/stop.png"));
-            StartStopTextBlock.Text = "停止";
-            statusProgressbar.Visibility = Visibility.Visible;
-            statusProgressbar.Value = 0;
-            msgTextBlock.Text = "0%";
             if (EngineType.ifly == engineType)
             {
                 if (string.IsNullOrWhiteSpace(enginePath))
@@ -430,6 +424,14 @@ namespace DazzleUI2.Demo.pages
                     return;
                 }
             }
+            // The UI switches to the running state only once the engine checks pass, so a failed
+            // check leaves the file chooser and the start button as they were.
+            chooseFilesBtn.IsEnabled = false;
+            StartStopImage.Source = new BitmapImage(new Uri("pack://application:,,,/Skin/stop.png"));
+            StartStopTextBlock.Text = "停止";
+            statusProgressbar.Visibility = Visibility.Visible;
+            statusProgressbar.Value = 0;
+            msgTextBlock.Text = "0%";
             try
             {
                 _curIndex = 0;
@@ -473,7 +475,8 @@ namespace DazzleUI2.Demo.pages
                     // The wait, the final read and the save run off the UI thread. Only the
                     // advance to the next file is marshalled back.
                     Thread.Sleep(5000);
-                    text();
+                    // text() reads richTextBox, so it runs on the UI thread.
+                    this.Dispatcher.Invoke(new Action(text));
                     UIShell.WpfShellPlugin.OperateSaveFile.saveResult(_li.ElementAt(_curIndex).Path, _dataResults, "LFASR_STANDARD_RECORDED_AUDIO");
                     this.Dispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new Action(delegate
                     {
@@ -1161,6 +1164,9 @@ FileMode.Append);
             }
             _dataResults = new List<DataResult>();
             SendAudioDataHttp(appId, secretId,card);
+            // doShowSpeech2TextPart fills _dataResults in callbacks queued at SystemIdle; an Invoke at
+            // the same priority returns after all of them, so the save sees the whole list.
+            this.Dispatcher.Invoke(DispatcherPriority.SystemIdle, new Action(delegate { }));
             UIShell.WpfShellPlugin.OperateSaveFile.saveResult(vfi.Path, _dataResults, "LFASR_STANDARD_RECORDED_AUDIO");
             return true;
         }
@@ -1192,67 +1198,84 @@ FileMode.Append);
             AsrConfig asrConfig = new AsrConfig(Int32.Parse(appId), secretId, "secretKey");
             SpeechRecognitionRequest SpeechRecognitionRequest1 = new SpeechRecognitionRequest(engineModelType_);
             HttpUtilTencent httpUtilTencent = new HttpUtilTencent(asrConfig, SpeechRecognitionRequest1);
-            while (fileLen >= 0)
+            try
             {
-                System.Threading.Thread.Sleep(200);
-                fs.Position = fileSeek;
-                if (fileLen < chunckedSize)
+                while (fileLen >= 0)
                 {
-                    readSize = fs.Read(bytes, 0, Convert.ToInt32(fileLen));
-                }
-                else
-                {
-                    readSize = fs.Read(bytes, 0, chunckedSize);
-                }
-                SpeechRecognitionResponse response = null;
-                if (readSize == 0)
-                {
-                    response = httpUtilTencent.HttpPost(bytes, slice_type, 1, card);
-                    break;
-                }
-                else
-                {
-                    response = httpUtilTencent.HttpPost(bytes, slice_type, 0, card);
-                    slice_type++;
-                    showSpeech2TextPart4Http(response);
-                    fileSeek += readSize;
-                    fileLen -= readSize;
-                    var currentSendTS = long.Parse(aliyun_api_gateway_sdk.Util.DateUtil.ConvertDateTimeInt(DateTime.Now));
-                    if (lastSendTS == 0)
+                    System.Threading.Thread.Sleep(200);
+                    fs.Position = fileSeek;
+                    if (fileLen < chunckedSize)
                     {
-                        lastSendTS = long.Parse(aliyun_api_gateway_sdk.Util.DateUtil.ConvertDateTimeInt(DateTime.Now));
+                        readSize = fs.Read(bytes, 0, Convert.ToInt32(fileLen));
                     }
                     else
                     {
-                        var intervalTS = currentSendTS - lastSendTS;
-                        if (intervalTS < 200)
-                        {
-                            Console.WriteLine("error time interval: " + intervalTS + " ms");
-                        }
+                        readSize = fs.Read(bytes, 0, chunckedSize);
                     }
-                    // Progress and the trial cap count 200 ms per chunk. 5 minutes is 1500 chunks,
-                    // and the check is strictly greater, so an unregistered run stops after chunk
-                    // 1501.
-                    timeSpan = timeSpan.Add(TimeSpan.FromMilliseconds(200));
-                    showProgress(voiceFileInfo_, timeSpan);
-                    if (!Demo.Properties.Settings.Default.isRegistered)
+                    SpeechRecognitionResponse response = null;
+                    // Only the bytes just read are posted: a short last chunk, or the end-flag
+                    // request, would otherwise carry stale audio left in the buffer.
+                    byte[] data = bytes;
+                    if (readSize < bytes.Length)
                     {
-                        if (timeSpan.CompareTo(TimeSpan.FromMinutes(5)) > 0)
+                        data = new byte[readSize];
+                        Array.Copy(bytes, data, readSize);
+                    }
+                    if (readSize == 0)
+                    {
+                        response = httpUtilTencent.HttpPost(data, slice_type, 1, card);
+                        // The reply to the end flag carries the final result of the last sentence.
+                        showSpeech2TextPart4Http(response);
+                        break;
+                    }
+                    else
+                    {
+                        response = httpUtilTencent.HttpPost(data, slice_type, 0, card);
+                        slice_type++;
+                        showSpeech2TextPart4Http(response);
+                        fileSeek += readSize;
+                        fileLen -= readSize;
+                        var currentSendTS = long.Parse(aliyun_api_gateway_sdk.Util.DateUtil.ConvertDateTimeInt(DateTime.Now));
+                        if (lastSendTS == 0)
                         {
-                            DataResult dr = new DataResult();
-                            dr.Onebest = "-----------未注册版为您试转前5分钟---------";
-                            showSpeech2TextPart(dr, voiceFileInfo_);
+                            lastSendTS = long.Parse(aliyun_api_gateway_sdk.Util.DateUtil.ConvertDateTimeInt(DateTime.Now));
+                        }
+                        else
+                        {
+                            var intervalTS = currentSendTS - lastSendTS;
+                            if (intervalTS < 200)
+                            {
+                                Console.WriteLine("error time interval: " + intervalTS + " ms");
+                            }
+                        }
+                        // Progress and the trial cap count 200 ms per chunk. 5 minutes is 1500 chunks,
+                        // and the check is strictly greater, so an unregistered run stops after chunk
+                        // 1501.
+                        timeSpan = timeSpan.Add(TimeSpan.FromMilliseconds(200));
+                        showProgress(voiceFileInfo_, timeSpan);
+                        if (!Demo.Properties.Settings.Default.isRegistered)
+                        {
+                            if (timeSpan.CompareTo(TimeSpan.FromMinutes(5)) > 0)
+                            {
+                                DataResult dr = new DataResult();
+                                dr.Onebest = "-----------未注册版为您试转前5分钟---------";
+                                showSpeech2TextPart(dr, voiceFileInfo_);
+                                break;
+                            }
+                        }
+                        if (_ForceStop)
+                        {
                             break;
                         }
                     }
-                    if (_ForceStop)
-                    {
-                        break;
-                    }
                 }
+                Console.WriteLine("end of line");
             }
-            Console.WriteLine("end of line");
-            fs.Close();
+            finally
+            {
+                // A post that throws leaves the loop early; the temp file is closed either way.
+                fs.Close();
+            }
         }
 
         private bool doSpeech2TextOneWebSocket(VoiceFileInfo vfi)
@@ -1493,6 +1516,7 @@ FileMode.Append);
                 return;
             }
             var url = getAuthUrl();
+            _sessionTs = _ts;
             websocket = new WebSocket(url, "");
             websocket.Opened += Websocket_Opened4Part;
             websocket.Error += Websocket_Error4Part;
@@ -1589,6 +1613,11 @@ FileMode.Append);
         private long _fileStart = 0;
         private long _leftLength = 0;
         private TimeSpan _ts = TimeSpan.Zero;
+        /// <summary>
+        /// _ts when the current session was opened; a session that closes without advancing it
+        /// sent no audio and is not reopened.
+        /// </summary>
+        private TimeSpan _sessionTs = TimeSpan.Zero;
         /// <summary>
         /// 发送第一帧数据
         /// </summary>
@@ -1695,12 +1724,14 @@ FileMode.Append);
         /// file's Len opens a new session. That session resumes from _leftLength and
         /// _waveFileReader, which live in fields for this reason. For example, a 3-minute file
         /// needs three sessions of 60 s of _ts each. Only the last close signals countdownEvent,
-        /// which releases doS2TWebSocket.
+        /// which releases doS2TWebSocket. A session that sent no audio, such as a rejected
+        /// handshake, a failed connection or one opened after the file ran out, also counts as the
+        /// last, so the file ends instead of reconnecting for ever.
         /// </summary>
         private void Websocket_Closed4Part(object sender, EventArgs e)
         {
             // The comparison uses Len, the original file's duration, not tempLen.
-            if (_ts.CompareTo(voiceFileInfo_.Len) < 0)
+            if (_ts.CompareTo(voiceFileInfo_.Len) < 0 && _ts.CompareTo(_sessionTs) > 0)
             {
                 doS2TWebSocket4Part();
             }
@@ -1891,7 +1922,7 @@ FileMode.Append);
                 // The authorization query value is the Base64 of the whole
                 // api_key/algorithm/headers/signature line.
                 authorization = Convert.ToBase64String(Encoding.UTF8.GetBytes(originStr));
-                return host + "?authorization=" + authorization + "&date=" + date + "&host=" + hostUrl;
+                return host + "?authorization=" + Uri.EscapeDataString(authorization) + "&date=" + Uri.EscapeDataString(date) + "&host=" + hostUrl;
             }
             catch (System.Exception e)
             {
