@@ -70,8 +70,11 @@ namespace DazzleUI2.Demo.tencent
                 string registerCode = DazzleUI2.Demo.Properties.Settings.Default.RegisterCode;
                 signArr = GetSign(serverUrl, registerCode, end, seq, card.appId, card.secretKey, (long)asrRequest.timestamp);
             }
-            // If the backend list has no entry for seq, url stays null.
-            signArr.TryGetValue(seq, out url);
+            // A backend list with no entry for seq leaves nothing to sign this chunk with.
+            if (!signArr.TryGetValue(seq, out url))
+            {
+                throw new Exception("后台没有返回分片 " + seq + " 的签名");
+            }
             Console.WriteLine( seq );
             Console.WriteLine( url.url );
             return HttpPost(url.url, url.sign, bytes);
@@ -124,8 +127,10 @@ namespace DazzleUI2.Demo.tencent
                 request.Headers.Add("Authorization", sign);
                 // 33 000 ms covers both getting the request stream and waiting for the response.
                 request.Timeout = 33000;
-                request.GetRequestStream().Write(bytes, 0, bytes.Length);
-                request.GetRequestStream().Flush();
+                using (Stream requestStream = request.GetRequestStream())
+                {
+                    requestStream.Write(bytes, 0, bytes.Length);
+                }
                 HttpWebResponse webResponse = (HttpWebResponse)request.GetResponse();
                 using (StreamReader reader = new StreamReader(webResponse.GetResponseStream(), Encoding.UTF8))
                 {

@@ -47,10 +47,10 @@ namespace DazzleUI2.Demo.tencent.model
 
     public class Word
     {
-        private string word { get; set; }
-        private int start_time { get; set; }
-        private int end_time { get; set; }
-        private int stable_flag { get; set; }
+        public string word { get; set; }
+        public int start_time { get; set; }
+        public int end_time { get; set; }
+        public int stable_flag { get; set; }
 
     }
 
