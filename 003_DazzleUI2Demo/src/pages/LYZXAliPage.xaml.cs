@@ -245,6 +245,8 @@ namespace DazzleUI2.Demo.pages
             }
             chooseFileBtn.IsEnabled = false;
             translateBtn.IsEnabled = false;
+            // The worker reads appKeyAli at every stage, so the model can't change during a run.
+            megrid.IsEnabled = false;
             msgTb.Visibility = Visibility.Visible;
             msgTb.Text = "...";
 
@@ -280,6 +282,7 @@ namespace DazzleUI2.Demo.pages
                 {
                     chooseFileBtn.IsEnabled = true;
                     translateBtn.IsEnabled = true;
+                    megrid.IsEnabled = true;
 
                     Settings.Default.s2tNum += 1;
                     Settings.Default.Save();
@@ -483,8 +486,8 @@ namespace DazzleUI2.Demo.pages
                 dataGrid.ItemsSource = _li;
 
             }), DispatcherPriority.SystemIdle);
-            // getResult returns false for a file with no Taskid without writing msgTb or stopping
-            // the timer, so the batch ends with the progress view still ticking in this stage.
+            // getResult returns false for a file with no Taskid without writing msgTb; it stops the
+            // timer, so the batch ends with the progress view left at this stage.
             _status = (int)S2TStatus.S2Ting;
             for (int i = 0; i < _li.Count; i++)
             {
@@ -581,6 +584,14 @@ namespace DazzleUI2.Demo.pages
             {
                 if (string.IsNullOrWhiteSpace(voiceFileInfo.Taskid))
                 {
+                    this.Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        if (dispatcherTimer != null)
+                        {
+                            dispatcherTimer.Stop();
+                            dispatcherTimer = null;
+                        }
+                    }), DispatcherPriority.SystemIdle);
                     return false;
                 }
                 List<DataResult> li = new List<DataResult>();

@@ -253,7 +253,13 @@ namespace DazzleUI2.Demo.pages
 
         private void saveResult(VoiceFileInfo vfi, TaskTransfer taskTransfer)
         {
-            string saveDocPathStr = vfi.Path + "-文稿-转写结果.doc";
+            // Saved where openDocBtn_Click looks: the custom output folder when one is set.
+            string path = vfi.Path;
+            if (ConfigMy.GetSettings().Myself)
+            {
+                path = ConfigMy.GetSettings().Path + path.Substring(path.LastIndexOf("\\"));
+            }
+            string saveDocPathStr = path + "-文稿-转写结果.doc";
             Util.OperateHttpWeb.HttpDownload(taskTransfer.result, saveDocPathStr);
         }
 
@@ -320,6 +326,11 @@ namespace DazzleUI2.Demo.pages
                     return;
                 }
                 VoiceFileInfo vfi = (VoiceFileInfo)dataGrid.SelectedItem;
+                if (vfi == null)
+                {
+                    MessageBox.Show("请先选中一行");
+                    return;
+                }
                 foreach (VoiceFileInfo vo in _li)
                 {
                     // Entries are matched by their raw log line rather than by reference. Only the
@@ -351,7 +362,7 @@ namespace DazzleUI2.Demo.pages
             }
             catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -366,8 +377,6 @@ namespace DazzleUI2.Demo.pages
                 {
                     return;
                 }
-                _li.Clear();
-                dataGrid.Items.Refresh();
                 //写入文件
                 FileStream fs = new FileStream("logs//history.log", FileMode.Create);
                 //创建StreamWriter的对象
@@ -375,10 +384,13 @@ namespace DazzleUI2.Demo.pages
                 sw.Flush();
                 sw.Close();
                 fs.Close();
+                // The list is cleared only once the log is, so a failed truncate leaves both as they were.
+                _li.Clear();
+                dataGrid.Items.Refresh();
             }
             catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message);
             }
         }
     }
