@@ -1198,84 +1198,77 @@ FileMode.Append);
             AsrConfig asrConfig = new AsrConfig(Int32.Parse(appId), secretId, "secretKey");
             SpeechRecognitionRequest SpeechRecognitionRequest1 = new SpeechRecognitionRequest(engineModelType_);
             HttpUtilTencent httpUtilTencent = new HttpUtilTencent(asrConfig, SpeechRecognitionRequest1);
-            try
+            while (fileLen >= 0)
             {
-                while (fileLen >= 0)
+                System.Threading.Thread.Sleep(200);
+                fs.Position = fileSeek;
+                if (fileLen < chunckedSize)
                 {
-                    System.Threading.Thread.Sleep(200);
-                    fs.Position = fileSeek;
-                    if (fileLen < chunckedSize)
+                    readSize = fs.Read(bytes, 0, Convert.ToInt32(fileLen));
+                }
+                else
+                {
+                    readSize = fs.Read(bytes, 0, chunckedSize);
+                }
+                SpeechRecognitionResponse response = null;
+                // Only the bytes just read are posted: a short last chunk, or the end-flag
+                // request, would otherwise carry stale audio left in the buffer.
+                byte[] data = bytes;
+                if (readSize < bytes.Length)
+                {
+                    data = new byte[readSize];
+                    Array.Copy(bytes, data, readSize);
+                }
+                if (readSize == 0)
+                {
+                    response = httpUtilTencent.HttpPost(data, slice_type, 1, card);
+                    // The reply to the end flag carries the final result of the last sentence.
+                    showSpeech2TextPart4Http(response);
+                    break;
+                }
+                else
+                {
+                    response = httpUtilTencent.HttpPost(data, slice_type, 0, card);
+                    slice_type++;
+                    showSpeech2TextPart4Http(response);
+                    fileSeek += readSize;
+                    fileLen -= readSize;
+                    var currentSendTS = long.Parse(aliyun_api_gateway_sdk.Util.DateUtil.ConvertDateTimeInt(DateTime.Now));
+                    if (lastSendTS == 0)
                     {
-                        readSize = fs.Read(bytes, 0, Convert.ToInt32(fileLen));
+                        lastSendTS = long.Parse(aliyun_api_gateway_sdk.Util.DateUtil.ConvertDateTimeInt(DateTime.Now));
                     }
                     else
                     {
-                        readSize = fs.Read(bytes, 0, chunckedSize);
-                    }
-                    SpeechRecognitionResponse response = null;
-                    // Only the bytes just read are posted: a short last chunk, or the end-flag
-                    // request, would otherwise carry stale audio left in the buffer.
-                    byte[] data = bytes;
-                    if (readSize < bytes.Length)
-                    {
-                        data = new byte[readSize];
-                        Array.Copy(bytes, data, readSize);
-                    }
-                    if (readSize == 0)
-                    {
-                        response = httpUtilTencent.HttpPost(data, slice_type, 1, card);
-                        // The reply to the end flag carries the final result of the last sentence.
-                        showSpeech2TextPart4Http(response);
-                        break;
-                    }
-                    else
-                    {
-                        response = httpUtilTencent.HttpPost(data, slice_type, 0, card);
-                        slice_type++;
-                        showSpeech2TextPart4Http(response);
-                        fileSeek += readSize;
-                        fileLen -= readSize;
-                        var currentSendTS = long.Parse(aliyun_api_gateway_sdk.Util.DateUtil.ConvertDateTimeInt(DateTime.Now));
-                        if (lastSendTS == 0)
+                        var intervalTS = currentSendTS - lastSendTS;
+                        if (intervalTS < 200)
                         {
-                            lastSendTS = long.Parse(aliyun_api_gateway_sdk.Util.DateUtil.ConvertDateTimeInt(DateTime.Now));
+                            Console.WriteLine("error time interval: " + intervalTS + " ms");
                         }
-                        else
+                    }
+                    // Progress and the trial cap count 200 ms per chunk. 5 minutes is 1500 chunks,
+                    // and the check is strictly greater, so an unregistered run stops after chunk
+                    // 1501.
+                    timeSpan = timeSpan.Add(TimeSpan.FromMilliseconds(200));
+                    showProgress(voiceFileInfo_, timeSpan);
+                    if (!Demo.Properties.Settings.Default.isRegistered)
+                    {
+                        if (timeSpan.CompareTo(TimeSpan.FromMinutes(5)) > 0)
                         {
-                            var intervalTS = currentSendTS - lastSendTS;
-                            if (intervalTS < 200)
-                            {
-                                Console.WriteLine("error time interval: " + intervalTS + " ms");
-                            }
-                        }
-                        // Progress and the trial cap count 200 ms per chunk. 5 minutes is 1500 chunks,
-                        // and the check is strictly greater, so an unregistered run stops after chunk
-                        // 1501.
-                        timeSpan = timeSpan.Add(TimeSpan.FromMilliseconds(200));
-                        showProgress(voiceFileInfo_, timeSpan);
-                        if (!Demo.Properties.Settings.Default.isRegistered)
-                        {
-                            if (timeSpan.CompareTo(TimeSpan.FromMinutes(5)) > 0)
-                            {
-                                DataResult dr = new DataResult();
-                                dr.Onebest = "-----------未注册版为您试转前5分钟---------";
-                                showSpeech2TextPart(dr, voiceFileInfo_);
-                                break;
-                            }
-                        }
-                        if (_ForceStop)
-                        {
+                            DataResult dr = new DataResult();
+                            dr.Onebest = "-----------未注册版为您试转前5分钟---------";
+                            showSpeech2TextPart(dr, voiceFileInfo_);
                             break;
                         }
                     }
+                    if (_ForceStop)
+                    {
+                        break;
+                    }
                 }
-                Console.WriteLine("end of line");
             }
-            finally
-            {
-                // A post that throws leaves the loop early; the temp file is closed either way.
-                fs.Close();
-            }
+            Console.WriteLine("end of line");
+            fs.Close();
         }
 
         private bool doSpeech2TextOneWebSocket(VoiceFileInfo vfi)

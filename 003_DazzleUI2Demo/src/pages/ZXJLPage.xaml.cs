@@ -254,12 +254,7 @@ namespace DazzleUI2.Demo.pages
         private void saveResult(VoiceFileInfo vfi, TaskTransfer taskTransfer)
         {
             // Saved where openDocBtn_Click looks: the custom output folder when one is set.
-            string path = vfi.Path;
-            if (ConfigMy.GetSettings().Myself)
-            {
-                path = ConfigMy.GetSettings().Path + path.Substring(path.LastIndexOf("\\"));
-            }
-            string saveDocPathStr = path + "-文稿-转写结果.doc";
+            string saveDocPathStr = UIShell.WpfShellPlugin.OperateSaveFile.outPath(vfi.Path) + "-文稿-转写结果.doc";
             Util.OperateHttpWeb.HttpDownload(taskTransfer.result, saveDocPathStr);
         }
 

@@ -19,7 +19,7 @@ namespace UIShell.WpfShellPlugin
         private const int TrialMs = 5 * 60 * 1000;
 
         /// <summary>源文件路径对应的输出路径，如 "D:\a\b.mp3" 在输出目录 "E:\out" 下为 "E:\out\b.mp3"</summary>
-        private static string outPath(string path)
+        internal static string outPath(string path)
         {
             OutputSettings s = ConfigMy.GetSettings();
             return s.Myself ? s.Path + path.Substring(path.LastIndexOf("\\")) : path;
