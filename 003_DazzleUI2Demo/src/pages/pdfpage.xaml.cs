@@ -457,7 +457,16 @@ namespace DazzleUI2.Demo.pages
                 // Refreshing before and after each file makes the grid show the "转换中..." and
                 // "转换完成" statuses set in forTranslateOne.
                 refreshDataGrid();
-                forTranslateOne(vfi);
+                try
+                {
+                    forTranslateOne(vfi);
+                }
+                catch (Exception ex)
+                {
+                    // A file that fails is marked as failed, and the batch goes on with the next one.
+                    vfi.Status = "转换失败";
+                    Console.WriteLine(ex.Message);
+                }
                 refreshDataGrid();
             }
             _status = S2TStatus.S2Ted;

@@ -159,7 +159,7 @@ namespace UIShell.WpfShellPlugin
             }
         }
 
-        /// <summary>一页识别文字追加到 CreateFile 建的结果文件；xlsx 每段一行，docx 和 txt 的每页以空行结束</summary>
+        /// <summary>一页识别文字追加到 CreateFile 建的结果文件；xlsx 每段一行，txt 的每页以空行结束</summary>
         public static void AppendPage2File(string path, string text)
         {
             string ext = Path.GetExtension(path).ToLower();
