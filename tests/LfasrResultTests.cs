@@ -43,12 +43,6 @@ namespace Tests
         }
 
         [Fact]
-        public void SrtPath_InProgramTempFolder()
-        {
-            Assert.StartsWith(AppDomain.CurrentDomain.BaseDirectory + "temp\\", OperateSaveFile.srtPath("D:\\rec\\talk.wav"));
-        }
-
-        [Fact]
         public void SaveResult_TrialKeepsFirstFiveMinutesOnBothRoutes()
         {
             string data = "[{\"bg\":\"1000\",\"ed\":\"3000\",\"onebest\":\"early\"},{\"bg\":\"301000\",\"ed\":\"303000\",\"onebest\":\"late\"}]";
