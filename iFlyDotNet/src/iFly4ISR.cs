@@ -331,7 +331,7 @@ namespace iFlyDotNet
                     retc = ASRDll.QISRAudioWrite(sess_id, IntPtr.Zero, 0, AudioStatus.ISR_AUDIO_SAMPLE_LAST, ref Ep_status, ref Rec_status);
 
 
-                    int c1 = 0;
+                    int tries = 0;
                     // The loop polls without blocking (wait 0) and sleeps 100 ms between polls. It
                     // stops on completion, on an error code, or after more than 20 empty replies.
                     while (!((Rec_status == RecogStatus.ISR_REC_STATUS_SPEECH_COMPLETE)))//接收音频识别结果！
@@ -348,8 +348,8 @@ namespace iFlyDotNet
                             }
                             else
                             {
-                                c1++; Thread.Sleep(100);Console.Write(String.Format("【Try to Get {0} Times】", c1));
-                                if (c1 > 20)
+                                tries++; Thread.Sleep(100);Console.Write(String.Format("【Try to Get {0} Times】", tries));
+                                if (tries > 20)
                                 {
                                     break;//尝试多次很有可能没有结果
                                 }
@@ -366,7 +366,7 @@ namespace iFlyDotNet
                     }
                     // After too many empty polls the whole engine is shut down and reinitialised
                     // instead of ending only the session.
-                    if (c1 > 20)
+                    if (tries > 20)
                     {
                         retc = ASRDll.QISRFini();
                         retc = ASRDll.QISRInit(acot_param);
@@ -578,7 +578,7 @@ namespace iFlyDotNet
                 Marshal.FreeHGlobal(fsptr);
                 if (retc != 0) throw new Exception("QISRAudioWrite write last audio err,errCode=" + ((ErrorCode)retc).ToString("G"));
 
-                int c1 = 0;
+                int tries = 0;
                 while (true)
                 {
                     IntPtr rstptr = ASRDll.QISRGetResult(sess_id, ref rstrs, waitTime, ref retc);
@@ -596,7 +596,7 @@ namespace iFlyDotNet
                     if (rstrs == RecogStatus.ISR_REC_STATUS_SPEECH_COMPLETE) break;
                     // The loop gives up after 31 polls, each waiting up to 1000 ms plus 200 ms,
                     // even if the engine never reports completion.
-                    if (c1++ >= 30) break;
+                    if (tries++ >= 30) break;
                 }
                 if (outFile != null)
                 {
