@@ -212,13 +212,13 @@ namespace iFlyDotNet
         /// <summary>
         /// 离线语音构造
         /// </summary>
-        /// <param name="c1">Json格式的应用参数</param>
-        /// <param name="c2">Json格式的会话参数</param>
+        /// <param name="login_params">Json格式的应用参数</param>
+        /// <param name="session_params">Json格式的会话参数</param>
         /// <param name="index">录音设备索引，可在程序调试获取 </param>
-        public iFlyISR(string c1, string c2, int index)
+        public iFlyISR(string login_params, string session_params, int index)
         {
-            this.acot_param = c1;
-            this.sess_param = c2;
+            this.acot_param = login_params;
+            this.sess_param = session_params;
 
             int samplerate = 16000;
             int bits = 16;
