@@ -374,14 +374,10 @@ namespace DazzleUI2.Demo.pages
                     progressBgImg.Margin = new Thickness(24, 0, 0, 0);
                     progressBgImg.Width = width - 48;
                     progressImg.Width = 0;
-                    BitmapImage ni9 = new BitmapImage(new Uri("/Skin/num/gray1.jpg", UriKind.Relative));
-                    num1Img.Source = ni9;
-                    BitmapImage niq = new BitmapImage(new Uri("/Skin/num/gray2.jpg", UriKind.Relative));
-                    num2Img.Source = niq;
-                    BitmapImage ni2 = new BitmapImage(new Uri("/Skin/num/gray3.jpg", UriKind.Relative));
-                    num3Img.Source = ni2;
-                    BitmapImage ni5 = new BitmapImage(new Uri("/Skin/num/gray4.jpg", UriKind.Relative));
-                    num4Img.Source = ni5;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/gray1.jpg", UriKind.Relative));
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/gray2.jpg", UriKind.Relative));
+                    num3Img.Source = new BitmapImage(new Uri("/Skin/num/gray3.jpg", UriKind.Relative));
+                    num4Img.Source = new BitmapImage(new Uri("/Skin/num/gray4.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.ChangeFile:                    
                     // With width 600 this gives a 200-pixel left margin, a 352-pixel background
@@ -389,49 +385,38 @@ namespace DazzleUI2.Demo.pages
                     progressBgImg.Margin = new Thickness(width / 3, 0, 0, 0);
                     progressBgImg.Width = width / 3 * 2 - 48;
                     progressImg.Width = width / 3 - 48;
-                    BitmapImage ni1 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = ni1;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.LoadingFile:
                     msg = "正在加载文件";
                     progressBgImg.Margin = new Thickness(width / 3, 0, 0, 0);
                     progressBgImg.Width = width / 3 * 2 - 48;
                     progressImg.Width = width / 3 - 48;
-                    BitmapImage ni = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = ni;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.Loaded:
                     progressBgImg.Margin = new Thickness(width / 3, 0, 0, 0);
                     progressBgImg.Width = width / 3 * 2 - 48;
                     progressImg.Width = width / 3 - 48;
-                    BitmapImage ni1a = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = ni1a;
-                    BitmapImage ni2a = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    num2Img.Source = ni2a;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.S2Ting:
                     // The background bar is hidden and the progress bar spans 552 pixels, which is
                     // 600 minus 48.
                     progressBgImg.Width = 0;
                     progressImg.Width = width - 48;
-                    BitmapImage S2Ting1 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = S2Ting1;
-                    BitmapImage S2Ting2 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    num2Img.Source = S2Ting2;
-                    BitmapImage S2Ting3 = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
-                    num3Img.Source = S2Ting3;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
+                    num3Img.Source = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.S2Ted:
                     progressBgImg.Width = 0;
                     progressImg.Width = width - 48;
-                    BitmapImage S2t1 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = S2t1;
-                    BitmapImage S2t2 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    num2Img.Source = S2t2;
-                    BitmapImage S2t3 = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
-                    num3Img.Source = S2t3;
-                    BitmapImage S2t4 = new BitmapImage(new Uri("/Skin/num/blue4.jpg", UriKind.Relative));
-                    num4Img.Source = S2t4;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
+                    num3Img.Source = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
+                    num4Img.Source = new BitmapImage(new Uri("/Skin/num/blue4.jpg", UriKind.Relative));
                     // Reaching S2Ted stops the timer on its next tick, so the finish message is
                     // the last one shown.
                     if (dispatcherTimer != null)
