@@ -386,17 +386,13 @@ namespace DazzleUI2.Demo.pages
 
                     progressImg.Width = (0);
 
-                    BitmapImage num1ImgSrc = new BitmapImage(new Uri("/Skin/num/gray1.jpg", UriKind.Relative));
-                    num1Img.Source = num1ImgSrc;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/gray1.jpg", UriKind.Relative));
 
-                    BitmapImage num2ImgSrc = new BitmapImage(new Uri("/Skin/num/gray2.jpg", UriKind.Relative));
-                    num2Img.Source = num2ImgSrc;
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/gray2.jpg", UriKind.Relative));
 
-                    BitmapImage num3ImgSrc = new BitmapImage(new Uri("/Skin/num/gray3.jpg", UriKind.Relative));
-                    num3Img.Source = num3ImgSrc;
+                    num3Img.Source = new BitmapImage(new Uri("/Skin/num/gray3.jpg", UriKind.Relative));
 
-                    BitmapImage num4ImgSrc = new BitmapImage(new Uri("/Skin/num/gray4.jpg", UriKind.Relative));
-                    num4Img.Source = num4ImgSrc;
+                    num4Img.Source = new BitmapImage(new Uri("/Skin/num/gray4.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.ChangeFile:
 
@@ -405,8 +401,7 @@ namespace DazzleUI2.Demo.pages
 
                     progressImg.Width = (maxWidth / 3) - 48;
 
-                    BitmapImage num1ImgSrc3 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = num1ImgSrc3;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
 
                     break;
                 case S2TStatus.LoadingFile:
@@ -417,8 +412,7 @@ namespace DazzleUI2.Demo.pages
 
                     progressImg.Width = (maxWidth / 3) - 48;
 
-                    BitmapImage num1ImgSrc2 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = num1ImgSrc2;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.Loaded:
 
@@ -427,11 +421,9 @@ namespace DazzleUI2.Demo.pages
 
                     progressImg.Width = (maxWidth / 3) - 48;
 
-                    BitmapImage num1ImgSrc4 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = num1ImgSrc4;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
 
-                    BitmapImage num2ImgSrc4 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    num2Img.Source = num2ImgSrc4;
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.S2Ting:
 
@@ -439,30 +431,23 @@ namespace DazzleUI2.Demo.pages
 
                     progressImg.Width = (maxWidth - 48);
 
-                    BitmapImage num1ImgSrc1 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = num1ImgSrc1;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
 
-                    BitmapImage num2ImgSrc1 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    num2Img.Source = num2ImgSrc1;
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
 
-                    BitmapImage num3ImgSrc1 = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
-                    num3Img.Source = num3ImgSrc1;
+                    num3Img.Source = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.S2Ted:
 
                     progressBgImg.Width = (0);
                     progressImg.Width = (maxWidth - 48);
-                    BitmapImage num1ImgSrc5 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = num1ImgSrc5;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
 
-                    BitmapImage num2ImgSrc5 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    num2Img.Source = num2ImgSrc5;
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
 
-                    BitmapImage num3ImgSrc5 = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
-                    num3Img.Source = num3ImgSrc5;
+                    num3Img.Source = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
 
-                    BitmapImage num4ImgSrc5 = new BitmapImage(new Uri("/Skin/num/blue4.jpg", UriKind.Relative));
-                    num4Img.Source = num4ImgSrc5;
+                    num4Img.Source = new BitmapImage(new Uri("/Skin/num/blue4.jpg", UriKind.Relative));
 
                     // The timer is stopped here on its own last tick, once forTranslate has set
                     // S2Ted. Setting it to null lets the catch path and this path both check for
