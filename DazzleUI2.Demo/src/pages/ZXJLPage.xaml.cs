@@ -46,8 +46,8 @@ namespace DazzleUI2.Demo.pages
                 //创建一个文件操作 指向Log话日志
                 StreamReader sr = new StreamReader("logs//history.log", Encoding.UTF8);
                 string line;
-                TimeSpan sumTs1 = TimeSpan.Zero;
-                TimeSpan sumTs2 = TimeSpan.Zero;
+                TimeSpan onlineTotal = TimeSpan.Zero;
+                TimeSpan otherTotal = TimeSpan.Zero;
                 try
                 {
                     while ((line = sr.ReadLine()) != null)
@@ -75,11 +75,11 @@ namespace DazzleUI2.Demo.pages
                                     // The duration field must be in TimeSpan form such as
                                     // "00:03:15". TimeSpan.Parse throws on anything else, and the
                                     // finally block still closes the reader.
-                                    sumTs1 = sumTs1.Add(TimeSpan.Parse(arr[2]));
+                                    onlineTotal = onlineTotal.Add(TimeSpan.Parse(arr[2]));
                                 }
                                 else
                                 {
-                                    sumTs2 = sumTs2.Add(TimeSpan.Parse(arr[2]));
+                                    otherTotal = otherTotal.Add(TimeSpan.Parse(arr[2]));
                                 }
                                 vf.operateTime = arr[4];
                                 vf.appid = arr[5];
@@ -116,9 +116,9 @@ namespace DazzleUI2.Demo.pages
                 }
                 // For example, online 00:10:00 plus other 00:05:30 shows a total of 00:15:30. A
                 // total of a day or more prints as "1.02:00:00".
-                msgTB.Text = "总计转写时长：" + sumTs1.Add(sumTs2).ToString() + "\r\n" +
-                    "在线转写时长：" + sumTs1.ToString() + "\r\n" +
-                    "其他转写时长：" + sumTs2.ToString();
+                msgTB.Text = "总计转写时长：" + onlineTotal.Add(otherTotal).ToString() + "\r\n" +
+                    "在线转写时长：" + onlineTotal.ToString() + "\r\n" +
+                    "其他转写时长：" + otherTotal.ToString();
                 dataGrid.ItemsSource = _li;
             }
         }
