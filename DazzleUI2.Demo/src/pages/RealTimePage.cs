@@ -201,7 +201,7 @@ namespace DazzleUI2.Demo.pages
 
                 // Called from a background thread by stopBtn_Click, so the document is read
                 // through Dispatcher.Invoke.
-                resultContent = (string)Dispatcher.Invoke(new Func<string>(() =>
+                resultContent = Dispatcher.Invoke(new Func<string>(() =>
                 {
                     TextRange textRange = new TextRange(richTextBox.Document.ContentStart, richTextBox.Document.ContentEnd);
                     return textRange.Text;
