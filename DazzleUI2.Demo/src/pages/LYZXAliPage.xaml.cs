@@ -99,15 +99,15 @@ namespace DazzleUI2.Demo.pages
             {
                 string con = util.JsonFileHelper.Read(AppDomain.CurrentDomain.BaseDirectory + "lyzxAli.json");
                 RememberModel rm = Newtonsoft.Json.JsonConvert.DeserializeObject<RememberModel>(con);
-                int in_ = 0;
+                int index = 0;
 
                 if (rm != null)
                 {
-                    in_ = rm.index;
+                    index = rm.index;
                 }
 
 
-                switch (in_)
+                switch (index)
                 {
                     case 0:
                         enBtn.IsChecked = true;
@@ -669,28 +669,28 @@ namespace DazzleUI2.Demo.pages
                 else if ("nls-service-multi-domain".Equals(appKeyAli))
                 {
                     var objectNames = voiceFileInfo.ossid.Split(';');
-                    List<string> loobi = new List<string>();
+                    List<string> taskids = new List<string>();
                     foreach (string ossid in objectNames)
                     {
                         Uri url = Aliyun.OSS.Samples.PutObjectSample.PresignedUri(ossid);
-                        string lfasrobject = Aliyun.OSS.Samples.PutObjectSample.sendFile(appKeyAli, url.AbsoluteUri, userid);
-                        loobi.Add(lfasrobject);
+                        string taskid = Aliyun.OSS.Samples.PutObjectSample.sendFile(appKeyAli, url.AbsoluteUri, userid);
+                        taskids.Add(taskid);
                     }
                     // Task ids are joined with ';' in the same order as the pieces in ossid.
-                    voiceFileInfo.Taskid = string.Join(";", loobi.ToArray());
+                    voiceFileInfo.Taskid = string.Join(";", taskids.ToArray());
 
                 }
                 else if ("baidu_audio_file".Equals(appKeyAli))
                 {
                     var objectNames = voiceFileInfo.ossid.Split(';');
-                    List<string> loobi = new List<string>();
+                    List<string> taskids = new List<string>();
                     foreach (string ossid in objectNames)
                     {
                         Uri url = Aliyun.OSS.Samples.PutObjectSample.PresignedUri(ossid);
-                        string lfasrobject = MyTask.baidu.AudioFileTranslate.createTask(userid, url.AbsoluteUri, voiceFileInfo);
-                        loobi.Add(lfasrobject);
+                        string taskid = MyTask.baidu.AudioFileTranslate.createTask(userid, url.AbsoluteUri, voiceFileInfo);
+                        taskids.Add(taskid);
                     }
-                    voiceFileInfo.Taskid = string.Join(";", loobi.ToArray());
+                    voiceFileInfo.Taskid = string.Join(";", taskids.ToArray());
 
                 }
                 voiceFileInfo.Status = "转写中";
@@ -776,7 +776,7 @@ namespace DazzleUI2.Demo.pages
                     {
                         times++;
                     }
-                    List<string> loobi = new List<string>();
+                    List<string> objectNames = new List<string>();
                     for (int i = 1; i < times + 1; i++)
                     {
                         TimeSpan st = TimeSpan.FromMinutes(60 * (i - 1));
@@ -799,8 +799,8 @@ namespace DazzleUI2.Demo.pages
                         // files overwrite each other's pieces.
                         string before = string.Format("temp\\{0}-{1}-{2}.mp3", st.Hours, st.Minutes, st.Seconds);
                         FFmpegUtil.GetSegment(voiceFileInfo.tempPath, before, st, ed, true);
-                        string ossjo = Aliyun.OSS.Samples.PutObjectSample.PutObjectWithHeader(before, null);
-                        loobi.Add(ossjo);
+                        string objectName = Aliyun.OSS.Samples.PutObjectSample.PutObjectWithHeader(before, null);
+                        objectNames.Add(objectName);
                         // Unregistered users get only the first five minutes, so no piece follows that cut.
                         if (!Settings.Default.isRegistered && ed.CompareTo(TimeSpan.FromMinutes(5)) >= 0)
                         {
@@ -809,7 +809,7 @@ namespace DazzleUI2.Demo.pages
                     }
                     // ossid holds the uploaded object names joined with ';' in time order.
                     // sendFile, getResult and deleteOss all split on ';' and rely on that order.
-                    voiceFileInfo.ossid = string.Join(";", loobi.ToArray());
+                    voiceFileInfo.ossid = string.Join(";", objectNames.ToArray());
 
                 }
                 voiceFileInfo.Status = "加载完成";
