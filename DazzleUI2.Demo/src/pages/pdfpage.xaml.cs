@@ -57,15 +57,15 @@ namespace DazzleUI2.Demo.pages
             {               
                 // Any read or parse failure lands in the empty catch, so the page starts with its
                 // default choices and an empty list.
-                string rm = JsonFileHelper.Read(AppDomain.CurrentDomain.BaseDirectory + "pdf.json");
-                RememberModel rme = Newtonsoft.Json.JsonConvert.DeserializeObject<RememberModel>(rm);
+                string rmstr = JsonFileHelper.Read(AppDomain.CurrentDomain.BaseDirectory + "pdf.json");
+                RememberModel rm = Newtonsoft.Json.JsonConvert.DeserializeObject<RememberModel>(rmstr);
                 // With no saved file, both indices stay 0, which selects text PDF and docx output.
                 int index = 0;
                 int index2 = 0;
-                if (rme != null)
+                if (rm != null)
                 {
-                    index = rme.index;
-                    index2 = rme.index2;
+                    index = rm.index;
+                    index2 = rm.index2;
                 }
                 // Values other than 0 or 1 match no case, so no PDF type button is checked and
                 // pdfType keeps its field default "common".
@@ -103,12 +103,12 @@ namespace DazzleUI2.Demo.pages
                 }
                 // The settings are restored before this return, so a saved file with no list still
                 // brings back the last choices.
-                if (rme == null)
+                if (rm == null)
                 {
                     return;
                 }
                 // Saved entries are added back with the Status they had when saved.
-                foreach (var v in rme.li)
+                foreach (var v in rm.li)
                 {
                     _li.Add(v);
                 }
@@ -793,8 +793,8 @@ namespace DazzleUI2.Demo.pages
                 {
                     // The folder opened is the one holding the first row's result, after the same
                     // output-folder redirect used in the conversion.
-                    VoiceFileInfo li = (VoiceFileInfo)dataGrid.Items.GetItemAt(0);
-                    string ssourceFilePath = li.Path;
+                    VoiceFileInfo vfi = (VoiceFileInfo)dataGrid.Items.GetItemAt(0);
+                    string ssourceFilePath = vfi.Path;
                     if (ConfigMy.GetSettings().Myself)
                     {
                         ssourceFilePath = ConfigMy.GetSettings().Path + ssourceFilePath.Substring(ssourceFilePath.LastIndexOf("\\"));
