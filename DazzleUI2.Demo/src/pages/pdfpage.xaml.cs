@@ -57,15 +57,15 @@ namespace DazzleUI2.Demo.pages
             {               
                 // Any read or parse failure lands in the empty catch, so the page starts with its
                 // default choices and an empty list.
-                string rm = JsonFileHelper.Read(AppDomain.CurrentDomain.BaseDirectory + "pdf.json");
-                RememberModel rme = Newtonsoft.Json.JsonConvert.DeserializeObject<RememberModel>(rm);
+                string rmstr = JsonFileHelper.Read(AppDomain.CurrentDomain.BaseDirectory + "pdf.json");
+                RememberModel rm = Newtonsoft.Json.JsonConvert.DeserializeObject<RememberModel>(rmstr);
                 // With no saved file, both indices stay 0, which selects text PDF and docx output.
                 int index = 0;
                 int index2 = 0;
-                if (rme != null)
+                if (rm != null)
                 {
-                    index = rme.index;
-                    index2 = rme.index2;
+                    index = rm.index;
+                    index2 = rm.index2;
                 }
                 // Values other than 0 or 1 match no case, so no PDF type button is checked and
                 // pdfType keeps its field default "common".
@@ -103,12 +103,12 @@ namespace DazzleUI2.Demo.pages
                 }
                 // The settings are restored before this return, so a saved file with no list still
                 // brings back the last choices.
-                if (rme == null)
+                if (rm == null)
                 {
                     return;
                 }
                 // Saved entries are added back with the Status they had when saved.
-                foreach (var v in rme.li)
+                foreach (var v in rm.li)
                 {
                     _li.Add(v);
                 }
@@ -374,14 +374,10 @@ namespace DazzleUI2.Demo.pages
                     progressBgImg.Margin = new Thickness(24, 0, 0, 0);
                     progressBgImg.Width = width - 48;
                     progressImg.Width = 0;
-                    BitmapImage ni9 = new BitmapImage(new Uri("/Skin/num/gray1.jpg", UriKind.Relative));
-                    num1Img.Source = ni9;
-                    BitmapImage niq = new BitmapImage(new Uri("/Skin/num/gray2.jpg", UriKind.Relative));
-                    num2Img.Source = niq;
-                    BitmapImage ni2 = new BitmapImage(new Uri("/Skin/num/gray3.jpg", UriKind.Relative));
-                    num3Img.Source = ni2;
-                    BitmapImage ni5 = new BitmapImage(new Uri("/Skin/num/gray4.jpg", UriKind.Relative));
-                    num4Img.Source = ni5;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/gray1.jpg", UriKind.Relative));
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/gray2.jpg", UriKind.Relative));
+                    num3Img.Source = new BitmapImage(new Uri("/Skin/num/gray3.jpg", UriKind.Relative));
+                    num4Img.Source = new BitmapImage(new Uri("/Skin/num/gray4.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.ChangeFile:                    
                     // With width 600 this gives a 200-pixel left margin, a 352-pixel background
@@ -389,49 +385,38 @@ namespace DazzleUI2.Demo.pages
                     progressBgImg.Margin = new Thickness(width / 3, 0, 0, 0);
                     progressBgImg.Width = width / 3 * 2 - 48;
                     progressImg.Width = width / 3 - 48;
-                    BitmapImage ni1 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = ni1;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.LoadingFile:
                     msg = "正在加载文件";
                     progressBgImg.Margin = new Thickness(width / 3, 0, 0, 0);
                     progressBgImg.Width = width / 3 * 2 - 48;
                     progressImg.Width = width / 3 - 48;
-                    BitmapImage ni = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = ni;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.Loaded:
                     progressBgImg.Margin = new Thickness(width / 3, 0, 0, 0);
                     progressBgImg.Width = width / 3 * 2 - 48;
                     progressImg.Width = width / 3 - 48;
-                    BitmapImage ni1a = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = ni1a;
-                    BitmapImage ni2a = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    num2Img.Source = ni2a;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.S2Ting:
                     // The background bar is hidden and the progress bar spans 552 pixels, which is
                     // 600 minus 48.
                     progressBgImg.Width = 0;
                     progressImg.Width = width - 48;
-                    BitmapImage S2Ting1 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = S2Ting1;
-                    BitmapImage S2Ting2 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    num2Img.Source = S2Ting2;
-                    BitmapImage S2Ting3 = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
-                    num3Img.Source = S2Ting3;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
+                    num3Img.Source = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.S2Ted:
                     progressBgImg.Width = 0;
                     progressImg.Width = width - 48;
-                    BitmapImage S2t1 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = S2t1;
-                    BitmapImage S2t2 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    num2Img.Source = S2t2;
-                    BitmapImage S2t3 = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
-                    num3Img.Source = S2t3;
-                    BitmapImage S2t4 = new BitmapImage(new Uri("/Skin/num/blue4.jpg", UriKind.Relative));
-                    num4Img.Source = S2t4;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
+                    num3Img.Source = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
+                    num4Img.Source = new BitmapImage(new Uri("/Skin/num/blue4.jpg", UriKind.Relative));
                     // Reaching S2Ted stops the timer on its next tick, so the finish message is
                     // the last one shown.
                     if (dispatcherTimer != null)
@@ -808,8 +793,8 @@ namespace DazzleUI2.Demo.pages
                 {
                     // The folder opened is the one holding the first row's result, after the same
                     // output-folder redirect used in the conversion.
-                    VoiceFileInfo li = (VoiceFileInfo)dataGrid.Items.GetItemAt(0);
-                    string ssourceFilePath = li.Path;
+                    VoiceFileInfo vfi = (VoiceFileInfo)dataGrid.Items.GetItemAt(0);
+                    string ssourceFilePath = vfi.Path;
                     if (ConfigMy.GetSettings().Myself)
                     {
                         ssourceFilePath = ConfigMy.GetSettings().Path + ssourceFilePath.Substring(ssourceFilePath.LastIndexOf("\\"));
