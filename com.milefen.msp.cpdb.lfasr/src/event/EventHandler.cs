@@ -69,10 +69,9 @@ namespace com.milefen.msp.cpdb.lfasr.@event
             115
         })]
         [MethodImpl(MethodImplOptions.Synchronized)]
-        public virtual void modifySliceHM(string slice_id, bool @bool)
+        public virtual void modifySliceHM(string slice_id, bool sent)
         {
-            int num = @bool ? 1 : 0;
-            this.slice_hm.put(slice_id, java.lang.Boolean.valueOf(num != 0));
+            this.slice_hm.put(slice_id, java.lang.Boolean.valueOf(sent));
         }
 
         /// <summary>
@@ -130,7 +129,6 @@ namespace com.milefen.msp.cpdb.lfasr.@event
         })]
         public EventHandler(UploadParams upParams, long file_piece_size, bool is_resume)
         {
-            int num = is_resume ? 1 : 0;
             // Set to false and then overwritten below, so only the argument decides the final
             // value.
             this.is_resume = false;
@@ -139,7 +137,7 @@ namespace com.milefen.msp.cpdb.lfasr.@event
             this.threadNum = 10;
             this.upParams = upParams;
             this.file_piece_size = file_piece_size;
-            this.is_resume = (num != 0);
+            this.is_resume = is_resume;
             this.queue = new EventQueue();
             this.exec = Executors.newFixedThreadPool(this.threadNum);
             // Runs last so every field the workers read is already set before the first worker
@@ -166,10 +164,10 @@ namespace com.milefen.msp.cpdb.lfasr.@event
         [MethodImpl(MethodImplOptions.Synchronized)]
         public virtual bool isSendAll()
         {
-            int num = 1;
+            bool allSent = true;
             if (this.slice_hm == null)
             {
-                return num != 0;
+                return allSent;
             }
             java.util.Iterator iterator = this.slice_hm.entrySet().iterator();
             while (iterator.hasNext())
@@ -179,11 +177,11 @@ namespace com.milefen.msp.cpdb.lfasr.@event
                 // as unsent.
                 if (java.lang.String.instancehelper_equalsIgnoreCase(java.lang.Object.instancehelper_toString(entry.getValue()), "false"))
                 {
-                    num = 0;
+                    allSent = false;
                     break;
                 }
             }
-            return num != 0;
+            return allSent;
         }
 
         [Throws(new string[]
