@@ -258,12 +258,12 @@ namespace com.milefen.msp.cpdb.lfasr.@event
                     if (@event.getType().getValue() == EventType.LFASR_FILE_DATA_CONTENT.getValue())
                     {
                         HttpWorker httpWorker = new HttpWorker();
-                        string text = httpWorker.handle(@event);
+                        string reply = httpWorker.handle(@event);
                         string sliceID = @event.getFileSlice().getSliceID();
                         Message message;
                         try
                         {
-                            message = (Message)JSON.parseObject(text, ClassLiteral<Message>.Value);
+                            message = (Message)JSON.parseObject(reply, ClassLiteral<Message>.Value);
                         }
                         catch (System.Exception ex)
                         {
@@ -331,15 +331,15 @@ namespace com.milefen.msp.cpdb.lfasr.@event
                         {
                         }
                         HttpWorker httpWorker = new HttpWorker();
-                        string text = httpWorker.meger(@event);
-                        Message message2;
+                        string reply = httpWorker.meger(@event);
+                        Message message;
                         try
                         {
-                            message2 = (Message)JSON.parseObject(text, ClassLiteral<Message>.Value);
+                            message = (Message)JSON.parseObject(reply, ClassLiteral<Message>.Value);
                         }
-                        catch (System.Exception ex2)
+                        catch (System.Exception ex)
                         {
-                            if (ByteCodeHelper.MapException<java.lang.Exception>(ex2, ByteCodeHelper.MapFlags.Unused) == null)
+                            if (ByteCodeHelper.MapException<java.lang.Exception>(ex, ByteCodeHelper.MapFlags.Unused) == null)
                             {
                                 throw;
                             }
@@ -353,7 +353,7 @@ namespace com.milefen.msp.cpdb.lfasr.@event
                         // After a successful merge the resume file is deleted, because the job no
                         // longer needs resuming. The latch is then released and only this worker
                         // exits; the other workers stay blocked on take until shutdownNow.
-                        if (message2.getOk() == 0)
+                        if (message.getOk() == 0)
                         {
                             LocalPersistenceFile.deleteFile(new java.io.File(new java.lang.StringBuilder(java.lang.String.valueOf(LfasrClientImp.SERV_STORE_PATH_VAL)).append("/").append(this.handler.upParams.getTaskId()).append(".dat").toString()));
                             EventHandler.LOGGER.info(java.lang.String.format("task_id:%s send meger success, ", new object[]
