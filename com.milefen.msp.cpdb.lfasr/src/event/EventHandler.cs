@@ -411,8 +411,7 @@ namespace com.milefen.msp.cpdb.lfasr.@event
         {
             // Blocks until an element is available. Interruption surfaces as InterruptedException
             // to the caller.
-            object result = this.queue.take();
-            return result;
+            return this.queue.take();
         }
 
         [LineNumberTable(new byte[]
@@ -458,88 +457,88 @@ namespace com.milefen.msp.cpdb.lfasr.@event
         [LineNumberTable(27)]
         public virtual object remove()
         {
-            return ((Queue)this.queue).remove();
+            return this.queue.remove();
         }
 
         [Signature("()TE;")]
         [LineNumberTable(32)]
         public virtual object poll()
         {
-            return ((Queue)this.queue).poll();
+            return this.queue.poll();
         }
 
         [Signature("()TE;")]
         [LineNumberTable(37)]
         public virtual object element()
         {
-            return ((Queue)this.queue).element();
+            return this.queue.element();
         }
 
         [Signature("()TE;")]
         [LineNumberTable(42)]
         public virtual object peek()
         {
-            return ((Queue)this.queue).peek();
+            return this.queue.peek();
         }
 
         [LineNumberTable(47)]
         public virtual int size()
         {
-            return ((Collection)this.queue).size();
+            return this.queue.size();
         }
 
         [LineNumberTable(52)]
         public virtual bool isEmpty()
         {
-            return ((Collection)this.queue).isEmpty();
+            return this.queue.isEmpty();
         }
 
         [Signature("()Ljava/util/Iterator<TE;>;")]
         [LineNumberTable(57)]
         public virtual java.util.Iterator iterator()
         {
-            return ((Collection)this.queue).iterator();
+            return this.queue.iterator();
         }
 
         [LineNumberTable(62)]
         public virtual object[] toArray()
         {
-            return ((Collection)this.queue).toArray();
+            return this.queue.toArray();
         }
 
         [Signature("<T:Ljava/lang/Object;>([TT;)[TT;")]
         [LineNumberTable(67)]
         public virtual object[] toArray(object[] a)
         {
-            return ((Collection)this.queue).toArray(a);
+            return this.queue.toArray(a);
         }
 
         [Signature("(Ljava/util/Collection<*>;)Z")]
         [LineNumberTable(72)]
         public virtual bool containsAll(Collection c)
         {
-            return ((Collection)this.queue).containsAll(c);
+            return this.queue.containsAll(c);
         }
 
         [Signature("(Ljava/util/Collection<+TE;>;)Z")]
         [LineNumberTable(77)]
         public virtual bool addAll(Collection c)
         {
-            return ((Collection)this.queue).addAll(c);
+            return this.queue.addAll(c);
         }
 
         [Signature("(Ljava/util/Collection<*>;)Z")]
         [LineNumberTable(82)]
         public virtual bool removeAll(Collection c)
         {
-            return ((Collection)this.queue).removeAll(c);
+            return this.queue.removeAll(c);
         }
 
         [Signature("(Ljava/util/Collection<*>;)Z")]
         [LineNumberTable(87)]
         public virtual bool retainAll(Collection c)
         {
-            return ((Collection)this.queue).retainAll(c);
+            return this.queue.retainAll(c);
         }
 
         [LineNumberTable(new byte[]
@@ -549,7 +548,7 @@ namespace com.milefen.msp.cpdb.lfasr.@event
         })]
         public virtual void clear()
         {
-            ((Collection)this.queue).clear();
+            this.queue.clear();
         }
 
         [Signature("(TE;)Z")]
