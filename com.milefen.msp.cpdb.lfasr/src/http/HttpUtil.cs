@@ -58,9 +58,9 @@ namespace com.milefen.msp.cpdb.lfasr.http
 			HttpPost httpPost = new HttpPost(url);
 			try
 			{
-				httpPost.setEntity((HttpEntity)new UrlEncodedFormEntity(HttpUtil.convertMapToPair(param), "utf-8"));
-				closeableHttpResponse = closeableHttpClient.execute((HttpUriRequest)httpPost);
-				text = EntityUtils.toString(((HttpResponse)closeableHttpResponse).getEntity());
+				httpPost.setEntity(new UrlEncodedFormEntity(HttpUtil.convertMapToPair(param), "utf-8"));
+				closeableHttpResponse = closeableHttpClient.execute(httpPost);
+				text = EntityUtils.toString(closeableHttpResponse.getEntity());
 			}
 			catch (System.Exception exception)
 			{
@@ -77,7 +77,7 @@ namespace com.milefen.msp.cpdb.lfasr.http
 				{
 					if (closeableHttpResponse != null)
 					{
-						((Closeable)closeableHttpResponse).close();
+						closeableHttpResponse.close();
 					}
 				}
 				catch (IOException ex3)
@@ -106,20 +106,20 @@ namespace com.milefen.msp.cpdb.lfasr.http
 			CloseableHttpClient closeableHttpClient = HttpClients.createDefault();
 			HttpPost httpPost = new HttpPost(url);
 			MultipartEntityBuilder multipartEntityBuilder = MultipartEntityBuilder.create();
-			multipartEntityBuilder.addPart("content", (ContentBody)new ByteArrayBody(body, ContentType.APPLICATION_OCTET_STREAM, (string)param.get("slice_id")));
+			multipartEntityBuilder.addPart("content", new ByteArrayBody(body, ContentType.APPLICATION_OCTET_STREAM, (string)param.get("slice_id")));
 			Iterator iterator = param.entrySet().iterator();
 			while (iterator.hasNext())
 			{
 				Map.Entry entry = (Map.Entry)iterator.next();
 				StringBody stringBody = new StringBody((string)entry.getValue(), ContentType.create("text/plain", Consts.UTF_8));
-				multipartEntityBuilder.addPart((string)entry.getKey(), (ContentBody)stringBody);
+				multipartEntityBuilder.addPart((string)entry.getKey(), stringBody);
 			}
 			HttpEntity entity = multipartEntityBuilder.build();
 			try
 			{
 				httpPost.setEntity(entity);
-				CloseableHttpResponse closeableHttpResponse = closeableHttpClient.execute((HttpUriRequest)httpPost);
-				text = EntityUtils.toString(((HttpResponse)closeableHttpResponse).getEntity());
+				CloseableHttpResponse closeableHttpResponse = closeableHttpClient.execute(httpPost);
+				text = EntityUtils.toString(closeableHttpResponse.getEntity());
 			}
 			catch (System.Exception exception)
 			{
