@@ -52,7 +52,7 @@ namespace com.milefen.msp.cpdb.lfasr.http
 		[Signature("(Ljava/lang/String;Ljava/util/Map<Ljava/lang/String;Ljava/lang/String;>;)Ljava/lang/String;")]
 		public static string post(string url, Map param)
 		{
-			string text = "{\"ok\":\"-1\", \"err_no\":\"26500\", \"failed\":\"HTTP\u8bf7\u6c42\u5931\u8d25!\", \"data\":\"\"}";
+			string reply = "{\"ok\":\"-1\", \"err_no\":\"26500\", \"failed\":\"HTTP\u8bf7\u6c42\u5931\u8d25!\", \"data\":\"\"}";
 			CloseableHttpResponse closeableHttpResponse = null;
 			CloseableHttpClient closeableHttpClient = HttpClients.createDefault();
 			HttpPost httpPost = new HttpPost(url);
@@ -60,7 +60,7 @@ namespace com.milefen.msp.cpdb.lfasr.http
 			{
 				httpPost.setEntity(new UrlEncodedFormEntity(HttpUtil.convertMapToPair(param), "utf-8"));
 				closeableHttpResponse = closeableHttpClient.execute(httpPost);
-				text = EntityUtils.toString(closeableHttpResponse.getEntity());
+				reply = EntityUtils.toString(closeableHttpResponse.getEntity());
 			}
 			catch (System.Exception exception)
 			{
@@ -80,9 +80,9 @@ namespace com.milefen.msp.cpdb.lfasr.http
 						closeableHttpResponse.close();
 					}
 				}
-				catch (IOException ex3)
+				catch (IOException ex)
 				{
-					LOGGER.error("httpResponse close error,", ex3);
+					LOGGER.error("httpResponse close error,", ex);
 				}
 				try
 				{
@@ -91,18 +91,18 @@ namespace com.milefen.msp.cpdb.lfasr.http
 						closeableHttpClient.Dispose();
 					}
 				}
-				catch (IOException ex3)
+				catch (IOException ex)
 				{
-					LOGGER.error("httpClient close error,", ex3);
+					LOGGER.error("httpClient close error,", ex);
 				}
 			}
-			return text;
+			return reply;
 		}
 
 		[Signature("(Ljava/lang/String;Ljava/util/Map<Ljava/lang/String;Ljava/lang/String;>;[B)Ljava/lang/String;")]
 		public static string postMulti(string url, Map param, byte[] body)
 		{
-			string text = "{\"ok\":\"-1\", \"err_no\":\"26500\", \"failed\":\"HTTP\u8bf7\u6c42\u5931\u8d25!\", \"data\":\"\"}";
+			string reply = "{\"ok\":\"-1\", \"err_no\":\"26500\", \"failed\":\"HTTP\u8bf7\u6c42\u5931\u8d25!\", \"data\":\"\"}";
 			CloseableHttpClient closeableHttpClient = HttpClients.createDefault();
 			HttpPost httpPost = new HttpPost(url);
 			MultipartEntityBuilder multipartEntityBuilder = MultipartEntityBuilder.create();
@@ -119,7 +119,7 @@ namespace com.milefen.msp.cpdb.lfasr.http
 			{
 				httpPost.setEntity(entity);
 				CloseableHttpResponse closeableHttpResponse = closeableHttpClient.execute(httpPost);
-				text = EntityUtils.toString(closeableHttpResponse.getEntity());
+				reply = EntityUtils.toString(closeableHttpResponse.getEntity());
 			}
 			catch (System.Exception exception)
 			{
@@ -139,12 +139,12 @@ namespace com.milefen.msp.cpdb.lfasr.http
 						closeableHttpClient.Dispose();
 					}
 				}
-				catch (IOException ex3)
+				catch (IOException ex)
 				{
-					LOGGER.error("httpClient close error,", ex3);
+					LOGGER.error("httpClient close error,", ex);
 				}
 			}
-			return text;
+			return reply;
 		}
 	}
 }
