@@ -66,7 +66,7 @@ namespace com.milefen.msp.cpdb.lfasr.model
 		[LineNumberTable(1)]
 		public static EventType valueOf(string str)
 		{
-			return (EventType)(object)java.lang.Enum.valueOf(ikvm.@internal.ClassLiteral<EventType>.Value, str);
+			return (EventType)java.lang.Enum.valueOf(ikvm.@internal.ClassLiteral<EventType>.Value, str);
 		}
 
 		[Modifiers(IKVM.Attributes.Modifiers.Public | IKVM.Attributes.Modifiers.Static | IKVM.Attributes.Modifiers.Final | IKVM.Attributes.Modifiers.Enum)]

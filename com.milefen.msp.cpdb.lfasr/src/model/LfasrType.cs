@@ -104,7 +104,7 @@ namespace com.milefen.msp.cpdb.lfasr.model
 		[LineNumberTable(1)]
 		public static LfasrType valueOf(string str)
 		{
-			return (LfasrType)(object)java.lang.Enum.valueOf(ikvm.@internal.ClassLiteral<LfasrType>.Value, str);
+			return (LfasrType)java.lang.Enum.valueOf(ikvm.@internal.ClassLiteral<LfasrType>.Value, str);
 		}
 
 		[Modifiers(IKVM.Attributes.Modifiers.Public | IKVM.Attributes.Modifiers.Static | IKVM.Attributes.Modifiers.Final | IKVM.Attributes.Modifiers.Enum)]
