@@ -42,11 +42,10 @@ namespace com.milefen.msp.cpdb.lfasr.model
 			supportedAudiosMap = new HashMap();
 			this.name = name;
 			this.value = value;
-			string[] array = java.lang.String.instancehelper_split(supportedAudios, ",");
-			for (int i = 0; i < array.Length; i++)
+			string[] extensions = java.lang.String.instancehelper_split(supportedAudios, ",");
+			for (int i = 0; i < extensions.Length; i++)
 			{
-				string text = array[i];
-				supportedAudiosMap.put(text, java.lang.Boolean.valueOf(true));
+				supportedAudiosMap.put(extensions[i], java.lang.Boolean.valueOf(true));
 			}
 			GC.KeepAlive(this);
 		}
@@ -78,8 +77,8 @@ namespace com.milefen.msp.cpdb.lfasr.model
 			string name = file.getName();
 			try
 			{
-				int num = java.lang.String.instancehelper_lastIndexOf(name, ".");
-				string extension = java.lang.String.instancehelper_substring(name, num + 1);
+				int dot = java.lang.String.instancehelper_lastIndexOf(name, ".");
+				string extension = java.lang.String.instancehelper_substring(name, dot + 1);
 				java.lang.Boolean supported = (java.lang.Boolean)supportedAudiosMap.get(java.lang.String.instancehelper_toLowerCase(extension));
 				return supported != null && supported.booleanValue();
 			}
