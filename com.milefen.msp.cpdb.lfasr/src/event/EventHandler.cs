@@ -420,7 +420,7 @@ namespace com.milefen.msp.cpdb.lfasr.@event
             159,
             109
         })]
-        public EventQueue() : this(1024)
+        public EventQueue() : this(DEFAULT_MAX_SIZE)
         {
         }
 
