@@ -69,10 +69,9 @@ namespace com.milefen.msp.cpdb.lfasr.@event
             115
         })]
         [MethodImpl(MethodImplOptions.Synchronized)]
-        public virtual void modifySliceHM(string slice_id, bool @bool)
+        public virtual void modifySliceHM(string slice_id, bool sent)
         {
-            int num = @bool ? 1 : 0;
-            this.slice_hm.put(slice_id, java.lang.Boolean.valueOf(num != 0));
+            this.slice_hm.put(slice_id, java.lang.Boolean.valueOf(sent));
         }
 
         /// <summary>
@@ -130,7 +129,6 @@ namespace com.milefen.msp.cpdb.lfasr.@event
         })]
         public EventHandler(UploadParams upParams, long file_piece_size, bool is_resume)
         {
-            int num = is_resume ? 1 : 0;
             // Set to false and then overwritten below, so only the argument decides the final
             // value.
             this.is_resume = false;
@@ -139,7 +137,7 @@ namespace com.milefen.msp.cpdb.lfasr.@event
             this.threadNum = 10;
             this.upParams = upParams;
             this.file_piece_size = file_piece_size;
-            this.is_resume = (num != 0);
+            this.is_resume = is_resume;
             this.queue = new EventQueue();
             this.exec = Executors.newFixedThreadPool(this.threadNum);
             // Runs last so every field the workers read is already set before the first worker
@@ -166,10 +164,10 @@ namespace com.milefen.msp.cpdb.lfasr.@event
         [MethodImpl(MethodImplOptions.Synchronized)]
         public virtual bool isSendAll()
         {
-            int num = 1;
+            bool allSent = true;
             if (this.slice_hm == null)
             {
-                return num != 0;
+                return allSent;
             }
             java.util.Iterator iterator = this.slice_hm.entrySet().iterator();
             while (iterator.hasNext())
@@ -179,11 +177,11 @@ namespace com.milefen.msp.cpdb.lfasr.@event
                 // as unsent.
                 if (java.lang.String.instancehelper_equalsIgnoreCase(java.lang.Object.instancehelper_toString(entry.getValue()), "false"))
                 {
-                    num = 0;
+                    allSent = false;
                     break;
                 }
             }
-            return num != 0;
+            return allSent;
         }
 
         [Throws(new string[]
@@ -260,12 +258,12 @@ namespace com.milefen.msp.cpdb.lfasr.@event
                     if (@event.getType().getValue() == EventType.LFASR_FILE_DATA_CONTENT.getValue())
                     {
                         HttpWorker httpWorker = new HttpWorker();
-                        string text = httpWorker.handle(@event);
+                        string reply = httpWorker.handle(@event);
                         string sliceID = @event.getFileSlice().getSliceID();
                         Message message;
                         try
                         {
-                            message = (Message)JSON.parseObject(text, ClassLiteral<Message>.Value);
+                            message = (Message)JSON.parseObject(reply, ClassLiteral<Message>.Value);
                         }
                         catch (System.Exception ex)
                         {
@@ -333,15 +331,15 @@ namespace com.milefen.msp.cpdb.lfasr.@event
                         {
                         }
                         HttpWorker httpWorker = new HttpWorker();
-                        string text = httpWorker.meger(@event);
-                        Message message2;
+                        string reply = httpWorker.meger(@event);
+                        Message message;
                         try
                         {
-                            message2 = (Message)JSON.parseObject(text, ClassLiteral<Message>.Value);
+                            message = (Message)JSON.parseObject(reply, ClassLiteral<Message>.Value);
                         }
-                        catch (System.Exception ex2)
+                        catch (System.Exception ex)
                         {
-                            if (ByteCodeHelper.MapException<java.lang.Exception>(ex2, ByteCodeHelper.MapFlags.Unused) == null)
+                            if (ByteCodeHelper.MapException<java.lang.Exception>(ex, ByteCodeHelper.MapFlags.Unused) == null)
                             {
                                 throw;
                             }
@@ -355,7 +353,7 @@ namespace com.milefen.msp.cpdb.lfasr.@event
                         // After a successful merge the resume file is deleted, because the job no
                         // longer needs resuming. The latch is then released and only this worker
                         // exits; the other workers stay blocked on take until shutdownNow.
-                        if (message2.getOk() == 0)
+                        if (message.getOk() == 0)
                         {
                             LocalPersistenceFile.deleteFile(new java.io.File(new java.lang.StringBuilder(java.lang.String.valueOf(LfasrClientImp.SERV_STORE_PATH_VAL)).append("/").append(this.handler.upParams.getTaskId()).append(".dat").toString()));
                             EventHandler.LOGGER.info(java.lang.String.format("task_id:%s send meger success, ", new object[]
@@ -413,8 +411,7 @@ namespace com.milefen.msp.cpdb.lfasr.@event
         {
             // Blocks until an element is available. Interruption surfaces as InterruptedException
             // to the caller.
-            object result = this.queue.take();
-            return result;
+            return this.queue.take();
         }
 
         [LineNumberTable(new byte[]
@@ -423,7 +420,7 @@ namespace com.milefen.msp.cpdb.lfasr.@event
             159,
             109
         })]
-        public EventQueue() : this(1024)
+        public EventQueue() : this(DEFAULT_MAX_SIZE)
         {
         }
 
@@ -460,88 +457,88 @@ namespace com.milefen.msp.cpdb.lfasr.@event
         [LineNumberTable(27)]
         public virtual object remove()
         {
-            return ((Queue)this.queue).remove();
+            return this.queue.remove();
         }
 
         [Signature("()TE;")]
         [LineNumberTable(32)]
         public virtual object poll()
         {
-            return ((Queue)this.queue).poll();
+            return this.queue.poll();
         }
 
         [Signature("()TE;")]
         [LineNumberTable(37)]
         public virtual object element()
         {
-            return ((Queue)this.queue).element();
+            return this.queue.element();
         }
 
         [Signature("()TE;")]
         [LineNumberTable(42)]
         public virtual object peek()
         {
-            return ((Queue)this.queue).peek();
+            return this.queue.peek();
         }
 
         [LineNumberTable(47)]
         public virtual int size()
         {
-            return ((Collection)this.queue).size();
+            return this.queue.size();
         }
 
         [LineNumberTable(52)]
         public virtual bool isEmpty()
         {
-            return ((Collection)this.queue).isEmpty();
+            return this.queue.isEmpty();
         }
 
         [Signature("()Ljava/util/Iterator<TE;>;")]
         [LineNumberTable(57)]
         public virtual java.util.Iterator iterator()
         {
-            return ((Collection)this.queue).iterator();
+            return this.queue.iterator();
         }
 
         [LineNumberTable(62)]
         public virtual object[] toArray()
         {
-            return ((Collection)this.queue).toArray();
+            return this.queue.toArray();
         }
 
         [Signature("<T:Ljava/lang/Object;>([TT;)[TT;")]
         [LineNumberTable(67)]
         public virtual object[] toArray(object[] a)
         {
-            return ((Collection)this.queue).toArray(a);
+            return this.queue.toArray(a);
         }
 
         [Signature("(Ljava/util/Collection<*>;)Z")]
         [LineNumberTable(72)]
         public virtual bool containsAll(Collection c)
         {
-            return ((Collection)this.queue).containsAll(c);
+            return this.queue.containsAll(c);
         }
 
         [Signature("(Ljava/util/Collection<+TE;>;)Z")]
         [LineNumberTable(77)]
         public virtual bool addAll(Collection c)
         {
-            return ((Collection)this.queue).addAll(c);
+            return this.queue.addAll(c);
         }
 
         [Signature("(Ljava/util/Collection<*>;)Z")]
         [LineNumberTable(82)]
         public virtual bool removeAll(Collection c)
         {
-            return ((Collection)this.queue).removeAll(c);
+            return this.queue.removeAll(c);
         }
 
         [Signature("(Ljava/util/Collection<*>;)Z")]
         [LineNumberTable(87)]
         public virtual bool retainAll(Collection c)
         {
-            return ((Collection)this.queue).retainAll(c);
+            return this.queue.retainAll(c);
         }
 
         [LineNumberTable(new byte[]
@@ -551,7 +548,7 @@ namespace com.milefen.msp.cpdb.lfasr.@event
         })]
         public virtual void clear()
         {
-            ((Collection)this.queue).clear();
+            this.queue.clear();
         }
 
         [Signature("(TE;)Z")]

@@ -52,15 +52,15 @@ namespace com.milefen.msp.cpdb.lfasr.http
 		[Signature("(Ljava/lang/String;Ljava/util/Map<Ljava/lang/String;Ljava/lang/String;>;)Ljava/lang/String;")]
 		public static string post(string url, Map param)
 		{
-			string text = "{\"ok\":\"-1\", \"err_no\":\"26500\", \"failed\":\"HTTP\u8bf7\u6c42\u5931\u8d25!\", \"data\":\"\"}";
+			string reply = "{\"ok\":\"-1\", \"err_no\":\"26500\", \"failed\":\"HTTP\u8bf7\u6c42\u5931\u8d25!\", \"data\":\"\"}";
 			CloseableHttpResponse closeableHttpResponse = null;
 			CloseableHttpClient closeableHttpClient = HttpClients.createDefault();
 			HttpPost httpPost = new HttpPost(url);
 			try
 			{
-				httpPost.setEntity((HttpEntity)new UrlEncodedFormEntity(HttpUtil.convertMapToPair(param), "utf-8"));
-				closeableHttpResponse = closeableHttpClient.execute((HttpUriRequest)httpPost);
-				text = EntityUtils.toString(((HttpResponse)closeableHttpResponse).getEntity());
+				httpPost.setEntity(new UrlEncodedFormEntity(HttpUtil.convertMapToPair(param), "utf-8"));
+				closeableHttpResponse = closeableHttpClient.execute(httpPost);
+				reply = EntityUtils.toString(closeableHttpResponse.getEntity());
 			}
 			catch (System.Exception exception)
 			{
@@ -77,12 +77,12 @@ namespace com.milefen.msp.cpdb.lfasr.http
 				{
 					if (closeableHttpResponse != null)
 					{
-						((Closeable)closeableHttpResponse).close();
+						closeableHttpResponse.close();
 					}
 				}
-				catch (IOException ex3)
+				catch (IOException ex)
 				{
-					LOGGER.error("httpResponse close error,", ex3);
+					LOGGER.error("httpResponse close error,", ex);
 				}
 				try
 				{
@@ -91,35 +91,35 @@ namespace com.milefen.msp.cpdb.lfasr.http
 						closeableHttpClient.Dispose();
 					}
 				}
-				catch (IOException ex3)
+				catch (IOException ex)
 				{
-					LOGGER.error("httpClient close error,", ex3);
+					LOGGER.error("httpClient close error,", ex);
 				}
 			}
-			return text;
+			return reply;
 		}
 
 		[Signature("(Ljava/lang/String;Ljava/util/Map<Ljava/lang/String;Ljava/lang/String;>;[B)Ljava/lang/String;")]
 		public static string postMulti(string url, Map param, byte[] body)
 		{
-			string text = "{\"ok\":\"-1\", \"err_no\":\"26500\", \"failed\":\"HTTP\u8bf7\u6c42\u5931\u8d25!\", \"data\":\"\"}";
+			string reply = "{\"ok\":\"-1\", \"err_no\":\"26500\", \"failed\":\"HTTP\u8bf7\u6c42\u5931\u8d25!\", \"data\":\"\"}";
 			CloseableHttpClient closeableHttpClient = HttpClients.createDefault();
 			HttpPost httpPost = new HttpPost(url);
 			MultipartEntityBuilder multipartEntityBuilder = MultipartEntityBuilder.create();
-			multipartEntityBuilder.addPart("content", (ContentBody)new ByteArrayBody(body, ContentType.APPLICATION_OCTET_STREAM, (string)param.get("slice_id")));
+			multipartEntityBuilder.addPart("content", new ByteArrayBody(body, ContentType.APPLICATION_OCTET_STREAM, (string)param.get("slice_id")));
 			Iterator iterator = param.entrySet().iterator();
 			while (iterator.hasNext())
 			{
 				Map.Entry entry = (Map.Entry)iterator.next();
 				StringBody stringBody = new StringBody((string)entry.getValue(), ContentType.create("text/plain", Consts.UTF_8));
-				multipartEntityBuilder.addPart((string)entry.getKey(), (ContentBody)stringBody);
+				multipartEntityBuilder.addPart((string)entry.getKey(), stringBody);
 			}
 			HttpEntity entity = multipartEntityBuilder.build();
 			try
 			{
 				httpPost.setEntity(entity);
-				CloseableHttpResponse closeableHttpResponse = closeableHttpClient.execute((HttpUriRequest)httpPost);
-				text = EntityUtils.toString(((HttpResponse)closeableHttpResponse).getEntity());
+				CloseableHttpResponse closeableHttpResponse = closeableHttpClient.execute(httpPost);
+				reply = EntityUtils.toString(closeableHttpResponse.getEntity());
 			}
 			catch (System.Exception exception)
 			{
@@ -139,12 +139,12 @@ namespace com.milefen.msp.cpdb.lfasr.http
 						closeableHttpClient.Dispose();
 					}
 				}
-				catch (IOException ex3)
+				catch (IOException ex)
 				{
-					LOGGER.error("httpClient close error,", ex3);
+					LOGGER.error("httpClient close error,", ex);
 				}
 			}
-			return text;
+			return reply;
 		}
 	}
 }

@@ -42,11 +42,10 @@ namespace com.milefen.msp.cpdb.lfasr.model
 			supportedAudiosMap = new HashMap();
 			this.name = name;
 			this.value = value;
-			string[] array = java.lang.String.instancehelper_split(supportedAudios, ",");
-			for (int i = 0; i < array.Length; i++)
+			string[] extensions = java.lang.String.instancehelper_split(supportedAudios, ",");
+			for (int i = 0; i < extensions.Length; i++)
 			{
-				string text = array[i];
-				supportedAudiosMap.put(text, java.lang.Boolean.valueOf(true));
+				supportedAudiosMap.put(extensions[i], java.lang.Boolean.valueOf(true));
 			}
 			GC.KeepAlive(this);
 		}
@@ -78,8 +77,8 @@ namespace com.milefen.msp.cpdb.lfasr.model
 			string name = file.getName();
 			try
 			{
-				int num = java.lang.String.instancehelper_lastIndexOf(name, ".");
-				string extension = java.lang.String.instancehelper_substring(name, num + 1);
+				int dot = java.lang.String.instancehelper_lastIndexOf(name, ".");
+				string extension = java.lang.String.instancehelper_substring(name, dot + 1);
 				java.lang.Boolean supported = (java.lang.Boolean)supportedAudiosMap.get(java.lang.String.instancehelper_toLowerCase(extension));
 				return supported != null && supported.booleanValue();
 			}
@@ -104,7 +103,7 @@ namespace com.milefen.msp.cpdb.lfasr.model
 		[LineNumberTable(1)]
 		public static LfasrType valueOf(string str)
 		{
-			return (LfasrType)(object)java.lang.Enum.valueOf(ikvm.@internal.ClassLiteral<LfasrType>.Value, str);
+			return (LfasrType)java.lang.Enum.valueOf(ikvm.@internal.ClassLiteral<LfasrType>.Value, str);
 		}
 
 		[Modifiers(IKVM.Attributes.Modifiers.Public | IKVM.Attributes.Modifiers.Static | IKVM.Attributes.Modifiers.Final | IKVM.Attributes.Modifiers.Enum)]
