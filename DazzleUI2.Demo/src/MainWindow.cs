@@ -359,7 +359,7 @@ namespace DazzleUI2.Demo
                 reqParams.Add("soft", "s2tPC");
                 string ss = ApiUtil.get(uri, reqParams);
                 SysVersion version = JsonConvert.DeserializeObject<SysVersion>(ss);
-                this.Dispatcher.BeginInvoke((Delegate)(new Action(() =>
+                this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     if (version == null)
                     {
@@ -375,7 +375,7 @@ namespace DazzleUI2.Demo
                     }
                     msgLabel.Text = "软件当前版本" + thisVer + "，最新版本" + version.version + "，点击下载安装最新版";
                     msgLabel.DataContext = version.url;
-                })), DispatcherPriority.SystemIdle);
+                }), DispatcherPriority.SystemIdle);
             }
             catch
             {
@@ -626,7 +626,7 @@ namespace DazzleUI2.Demo
                 {
                     System.Threading.Thread.Sleep(40);
                     byte[] buffer = new byte[config.ConfigMy.CHUNCKED_SIZE];
-                    this.ws.Read(buffer, 0, (int)config.ConfigMy.CHUNCKED_SIZE);
+                    this.ws.Read(buffer, 0, config.ConfigMy.CHUNCKED_SIZE);
                     if (this.websocket.State != WebSocketState.Open)
                     {
                         break;
