@@ -430,14 +430,13 @@ namespace DazzleUI2.Demo
                         MessageBox.Show("未检测到您电脑上的讯飞输入法，请先安装");
                         Process.Start("https://srf.xunfei.cn/");
                     }
-                    string result = appPath;
-                    if (string.IsNullOrWhiteSpace(result))
+                    if (string.IsNullOrWhiteSpace(appPath))
                     {
                         MessageBox.Show("请先安装讯飞输入法");
                         return;
                     }
                     AppTool.CloseApp("iFlyVoice");
-                    Process.Start(result.Replace("\\uninstall.exe", "\\iFlyVoice.exe"));
+                    Process.Start(appPath.Replace("\\uninstall.exe", "\\iFlyVoice.exe"));
                 }
             }
             catch (Exception ex)
