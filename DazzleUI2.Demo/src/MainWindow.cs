@@ -190,13 +190,13 @@ namespace DazzleUI2.Demo
 
         }
 
-        private void OnLined(int obj)
+        private void OnLined(int page)
         {
-            if (obj == 1)
+            if (page == 1)
             {
                 this.jszxFrame.Navigate(new Uri("pages/JSZXPage.xaml", UriKind.Relative));
             }
-            else if (obj == 2)
+            else if (page == 2)
             {
                 this.jszxFrame.Navigate(new Uri("pages/PersonPage.xaml", UriKind.Relative));
             }
