@@ -542,8 +542,7 @@ namespace DazzleUI2.Demo.pages
             // Keyboard focus stays on richTextBox on every tick, because the ifly and sogou
             // engines' text is read back only from this box.
             richTextBox.Focus();
-            var nn = Math.Round(xx * 100, 0).ToString() + "%";
-            msgTextBlock.Text = nn;
+            msgTextBlock.Text = Math.Round(xx * 100, 0).ToString() + "%";
             text();
         }
 
@@ -960,7 +959,7 @@ FileMode.Append);
                     dataGrid.SelectedIndex = 0;
                     vfi = (VoiceFileInfo)dataGrid.SelectedItem;
                 }
-                string path1 = (vfi).Path;
+                string path1 = vfi.Path;
                 if (ConfigMy.GetSettings().Myself)
                 {
                     // Substring keeps the leading backslash. For example, Path "D:\out" plus
@@ -971,8 +970,7 @@ FileMode.Append);
                 // The existence check is on the .doc result, while AppendText writes a .txt beside
                 // the audio.
                 string exeStr = path1 + "-文稿-转写结果.doc";
-                bool flag = File.Exists(exeStr);
-                if (flag)
+                if (File.Exists(exeStr))
                 {
                     Process.Start(exeStr);
                 }
@@ -1653,8 +1651,7 @@ FileMode.Append);
             data.Add("encoding", "raw");
             // The opening frame carries 1280 zero bytes of silence. At 16 kHz, 16-bit mono this is
             // 1280 / 2 = 640 samples, i.e. 40 ms, the same step as the middle frames.
-            string temp = Convert.ToBase64String(new byte[1280]);
-            data.Add("audio", temp);
+            data.Add("audio", Convert.ToBase64String(new byte[1280]));
 
             frame.Add("common", common);
             frame.Add("business", business);
@@ -1685,8 +1682,7 @@ FileMode.Append);
             data.Add("status", 1);
             data.Add("format", "audio/L16;rate=16000");
             data.Add("encoding", "raw");
-            string tmpaudio = Convert.ToBase64String(bytes);
-            data.Add("audio", tmpaudio);
+            data.Add("audio", Convert.ToBase64String(bytes));
             frame.Add("data", data);
             websocket.Send(frame.ToString());
         }
