@@ -1651,7 +1651,7 @@ FileMode.Append);
             data.Add("encoding", "raw");
             // The opening frame carries 1280 zero bytes of silence. At 16 kHz, 16-bit mono this is
             // 1280 / 2 = 640 samples, i.e. 40 ms, the same step as the middle frames.
-            data.Add("audio", Convert.ToBase64String(new byte[1280]));
+            data.Add("audio", Convert.ToBase64String(new byte[ConfigMy.CHUNCKED_SIZE]));
 
             frame.Add("common", common);
             frame.Add("business", business);
