@@ -537,12 +537,12 @@ namespace DazzleUI2.Demo.pages
         {
             double cur = mediaPlayer.Position.TotalSeconds;
             double all = mediaPlayer.NaturalDuration.TimeSpan.TotalSeconds;
-            var xx = cur / all;
-            statusProgressbar.Value = xx * 100;
+            var progress = cur / all;
+            statusProgressbar.Value = progress * 100;
             // Keyboard focus stays on richTextBox on every tick, because the ifly and sogou
             // engines' text is read back only from this box.
             richTextBox.Focus();
-            msgTextBlock.Text = Math.Round(xx * 100, 0).ToString() + "%";
+            msgTextBlock.Text = Math.Round(progress * 100, 0).ToString() + "%";
             text();
         }
 
@@ -797,9 +797,9 @@ namespace DazzleUI2.Demo.pages
             this.Dispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new Action(delegate
             {
                 // For example, 30 s into a 120 s file gives 25.
-                int nn = (int)(timeSpan2.TotalSeconds / vfi.Len.TotalSeconds * 100);
-                statusProgressbar.Value = nn;
-                msgTextBlock.Text = nn.ToString() + "%";
+                int percent = (int)(timeSpan2.TotalSeconds / vfi.Len.TotalSeconds * 100);
+                statusProgressbar.Value = percent;
+                msgTextBlock.Text = percent.ToString() + "%";
             }));
         }
 
@@ -969,10 +969,10 @@ FileMode.Append);
                 }
                 // The existence check is on the .doc result, while AppendText writes a .txt beside
                 // the audio.
-                string exeStr = path1 + "-文稿-转写结果.doc";
-                if (File.Exists(exeStr))
+                string docPath = path1 + "-文稿-转写结果.doc";
+                if (File.Exists(docPath))
                 {
-                    Process.Start(exeStr);
+                    Process.Start(docPath);
                 }
                 else
                 {
@@ -1045,9 +1045,9 @@ FileMode.Append);
 
         private void comboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var li = e.AddedItems[0].ToString();
+            var item = e.AddedItems[0].ToString();
             // Expects items like "10秒", which parses to 10.
-            splitSecond = Int32.Parse(li.Replace("秒", ""));
+            splitSecond = Int32.Parse(item.Replace("秒", ""));
         }
 
         private void editBtn_Click(object sender, RoutedEventArgs e)
@@ -1194,8 +1194,8 @@ FileMode.Append);
 
             int slice_type = 0;
             AsrConfig asrConfig = new AsrConfig(Int32.Parse(appId), secretId, "secretKey");
-            SpeechRecognitionRequest SpeechRecognitionRequest1 = new SpeechRecognitionRequest(engineModelType_);
-            HttpUtilTencent httpUtilTencent = new HttpUtilTencent(asrConfig, SpeechRecognitionRequest1);
+            SpeechRecognitionRequest asrRequest = new SpeechRecognitionRequest(engineModelType_);
+            HttpUtilTencent httpUtilTencent = new HttpUtilTencent(asrConfig, asrRequest);
             while (fileLen >= 0)
             {
                 System.Threading.Thread.Sleep(200);
@@ -1762,27 +1762,27 @@ FileMode.Append);
         {
             try
             {
-                var li4 = JsonConvert.DeserializeObject<ResponseData>(e.Message);
+                var response = JsonConvert.DeserializeObject<ResponseData>(e.Message);
 
-                if (li4 == null)
+                if (response == null)
                 {
                     return;
                 }
                 // Error replies are only logged. The session then ends when the server closes the
                 // connection.
-                if (li4.code != 0)
+                if (response.code != 0)
                 {
-                    Console.WriteLine("code=>" + li4.code + " error=>" + li4.message + " sid=" + li4.sid);
+                    Console.WriteLine("code=>" + response.code + " error=>" + response.message + " sid=" + response.sid);
                     return;
                 }
                 // A new decoder per message means each segment holds only that message's decoded
                 // text.
                 IFlyDecoder decoder = new IFlyDecoder();
-                if (li4.data != null)
+                if (response.data != null)
                 {
-                    if (li4.data.result != null)
+                    if (response.data.result != null)
                     {
-                        Text _text = li4.data.result.getText();
+                        Text _text = response.data.result.getText();
                         Console.WriteLine(_text.text);
                         try
                         {
@@ -1800,12 +1800,12 @@ FileMode.Append);
                     }
                     // Closing here fires Websocket_Closed4Part, which either opens the next
                     // session or finishes the file.
-                    if (li4.data.status == 2)
+                    if (response.data.status == 2)
                     {
                         Console.WriteLine("session end ");
                         Console.WriteLine(System.DateTime.Now.ToShortTimeString() + "结束");
                         Console.WriteLine("最终识别结果 ==》" + decoder.toString());
-                        Console.WriteLine("本次识别sid ==》" + li4.sid);
+                        Console.WriteLine("本次识别sid ==》" + response.sid);
                         decoder.discard();
                         websocket.Close();
                         EndDr2List();
@@ -2006,8 +2006,8 @@ FileMode.Append);
         {
             try
             {
-                var li = e.AddedItems[0];
-                if ("智能断句".Equals(li))
+                var item = e.AddedItems[0];
+                if ("智能断句".Equals(item))
                 {
                     // The combo shows 智能断句 while splitType keeps its previous value.
                     if ("16k_ca".Equals(engineModelType_))
@@ -2017,11 +2017,11 @@ FileMode.Append);
                     }
                     splitType = SplitType.Intelligence;
                 }
-                else if ("间隔断句".Equals(li))
+                else if ("间隔断句".Equals(item))
                 {
                     splitType = SplitType.Timer;
                 }
-                else if ("流式".Equals(li))
+                else if ("流式".Equals(item))
                 {
                     splitType = SplitType.Stream;
                 }
@@ -2037,13 +2037,13 @@ FileMode.Append);
         {
             try
             {
-                var li = e.AddedItems[0];
-                if ("普通话".Equals(li))
+                var item = e.AddedItems[0];
+                if ("普通话".Equals(item))
                 {
                     session_begin_params = "sub = iat, domain = iat, language = zh_cn, accent = mandarin, sample_rate = 16000, result_type = plain, result_encoding = gb2312";
                     engineModelType_ = "16k_zh";
                 }
-                else if ("粤语".Equals(li))
+                else if ("粤语".Equals(item))
                 {
                     // Only a warning here. start blocks Cantonese with Intelligence before any
                     // work.
@@ -2054,7 +2054,7 @@ FileMode.Append);
                     session_begin_params = "sub = iat, domain = iat, language = zh_cn, accent = cantonese, sample_rate = 16000, result_type = plain, result_encoding = gb2312";
                     engineModelType_ = "16k_ca";
                 }
-                else if ("英语".Equals(li))
+                else if ("英语".Equals(item))
                 {
                     session_begin_params = "sub = iat, domain = iat, language = en_us, sample_rate = 16000, result_type = plain, result_encoding = gb2312";
                     engineModelType_ = "16k_en";
