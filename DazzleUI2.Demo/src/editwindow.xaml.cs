@@ -541,9 +541,7 @@ namespace DazzleUI2.Demo
                 using (FileStream fs = File.Create(sfd.FileName))
                 {
                     TextRange textRange = new TextRange(this.Editor.Document.ContentStart, this.Editor.Document.ContentEnd);
-                    string format = DataFormats.Text;
-                    format = DataFormats.Rtf;
-                    textRange.Save(fs, format);
+                    textRange.Save(fs, DataFormats.Rtf);
                 }
 
                 MessageBox.Show("保存成功");
