@@ -200,15 +200,15 @@ namespace DazzleUI2.Demo
         /// 解析转写结果
         /// </summary>
         /// <param name="index"></param>
-        /// <param name="v1"></param>
-        /// <param name="v2"></param>
-        /// <param name="v3"></param>
+        /// <param name="timeLine"></param>
+        /// <param name="textLine"></param>
+        /// <param name="blankLine"></param>
         /// <returns></returns>
-        private DataResult SerializerDR(string index, string v1, string v2, string v3)
+        private DataResult SerializerDR(string index, string timeLine, string textLine, string blankLine)
         {
             DataResult dr = new DataResult();
-            int end = v1.IndexOf("-->");
-            string bgStr = v1.Substring(0, end).Trim();
+            int end = timeLine.IndexOf("-->");
+            string bgStr = timeLine.Substring(0, end).Trim();
             if (bgStr.IndexOf(":") > -1)
             {
                 // "HH:MM:SS,mmm" becomes milliseconds. "00:01:02,500" gives 500 + (0*3600 + 1*60 +
@@ -228,7 +228,7 @@ namespace DazzleUI2.Demo
                 dr.Bg = int.Parse(bgStr);
             }
             // end + 3 skips the three characters of "-->".
-            string edStr = v1.Substring(end + 3).Trim();
+            string edStr = timeLine.Substring(end + 3).Trim();
             if (edStr.IndexOf(":") > -1)
             {
                 string[] eds = edStr.Split(',');
@@ -244,7 +244,7 @@ namespace DazzleUI2.Demo
             {
                 dr.Ed = int.Parse(edStr);
             }
-            dr.Onebest = v2;
+            dr.Onebest = textLine;
             return dr;
         }
         /// <summary>
