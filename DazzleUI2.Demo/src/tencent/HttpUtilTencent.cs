@@ -114,13 +114,10 @@ namespace DazzleUI2.Demo.tencent
 
             try
             {
-                string contentType = "POST";
-                string Accept = "application/json";
-                string ContentType = "application/octet-stream";
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-                request.Method = contentType;
-                request.Accept = Accept;
-                request.ContentType = ContentType;
+                request.Method = "POST";
+                request.Accept = "application/json";
+                request.ContentType = "application/octet-stream";
                 // ContentLength must equal the bytes written, or the request stream rejects the
                 // write.
                 request.ContentLength = bytes.Length;
@@ -134,8 +131,7 @@ namespace DazzleUI2.Demo.tencent
                 HttpWebResponse webResponse = (HttpWebResponse)request.GetResponse();
                 using (StreamReader reader = new StreamReader(webResponse.GetResponseStream(), Encoding.UTF8))
                 {
-                    SpeechRecognitionResponse SpeechRecognitionResponse = JsonConvert.DeserializeObject<SpeechRecognitionResponse>(reader.ReadToEnd());
-                    return SpeechRecognitionResponse;
+                    return JsonConvert.DeserializeObject<SpeechRecognitionResponse>(reader.ReadToEnd());
                 }
             }
             catch (Exception e)
