@@ -414,14 +414,14 @@ namespace DazzleUI2.Demo
                 {
                     return;
                 }
-                string str1;
+                string text;
                 using (StreamReader sr = new StreamReader(new FileStream(path0, FileMode.Open), Encoding.UTF8))
                 {
-                    str1 = sr.ReadToEnd();
+                    text = sr.ReadToEnd();
                 }
-                TextRange textRange1 = new TextRange(this.Editor.Document.ContentStart, this.Editor.Document.ContentEnd);
+                TextRange textRange = new TextRange(this.Editor.Document.ContentStart, this.Editor.Document.ContentEnd);
                 // Plain text replaces the whole document, so any formatting is lost.
-                textRange1.Text = str1;
+                textRange.Text = text;
             }
             catch (Exception)
             { }
