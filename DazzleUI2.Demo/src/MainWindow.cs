@@ -357,8 +357,8 @@ namespace DazzleUI2.Demo
                 string uri = "/sysOther/getSoftVersion";
                 Dictionary<string, string> reqParams = new Dictionary<string, string>();
                 reqParams.Add("soft", "s2tPC");
-                string ss = ApiUtil.get(uri, reqParams);
-                SysVersion version = JsonConvert.DeserializeObject<SysVersion>(ss);
+                string reply = ApiUtil.get(uri, reqParams);
+                SysVersion version = JsonConvert.DeserializeObject<SysVersion>(reply);
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     if (version == null)
