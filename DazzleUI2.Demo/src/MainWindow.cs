@@ -190,13 +190,13 @@ namespace DazzleUI2.Demo
 
         }
 
-        private void OnLined(int obj)
+        private void OnLined(int page)
         {
-            if (obj == 1)
+            if (page == 1)
             {
                 this.jszxFrame.Navigate(new Uri("pages/JSZXPage.xaml", UriKind.Relative));
             }
-            else if (obj == 2)
+            else if (page == 2)
             {
                 this.jszxFrame.Navigate(new Uri("pages/PersonPage.xaml", UriKind.Relative));
             }
@@ -357,9 +357,9 @@ namespace DazzleUI2.Demo
                 string uri = "/sysOther/getSoftVersion";
                 Dictionary<string, string> reqParams = new Dictionary<string, string>();
                 reqParams.Add("soft", "s2tPC");
-                string ss = ApiUtil.get(uri, reqParams);
-                SysVersion version = JsonConvert.DeserializeObject<SysVersion>(ss);
-                this.Dispatcher.BeginInvoke((Delegate)(new Action(() =>
+                string reply = ApiUtil.get(uri, reqParams);
+                SysVersion version = JsonConvert.DeserializeObject<SysVersion>(reply);
+                this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     if (version == null)
                     {
@@ -375,7 +375,7 @@ namespace DazzleUI2.Demo
                     }
                     msgLabel.Text = "软件当前版本" + thisVer + "，最新版本" + version.version + "，点击下载安装最新版";
                     msgLabel.DataContext = version.url;
-                })), DispatcherPriority.SystemIdle);
+                }), DispatcherPriority.SystemIdle);
             }
             catch
             {
@@ -430,14 +430,13 @@ namespace DazzleUI2.Demo
                         MessageBox.Show("未检测到您电脑上的讯飞输入法，请先安装");
                         Process.Start("https://srf.xunfei.cn/");
                     }
-                    string result = appPath;
-                    if (string.IsNullOrWhiteSpace(result))
+                    if (string.IsNullOrWhiteSpace(appPath))
                     {
                         MessageBox.Show("请先安装讯飞输入法");
                         return;
                     }
                     AppTool.CloseApp("iFlyVoice");
-                    Process.Start(result.Replace("\\uninstall.exe", "\\iFlyVoice.exe"));
+                    Process.Start(appPath.Replace("\\uninstall.exe", "\\iFlyVoice.exe"));
                 }
             }
             catch (Exception ex)
@@ -626,7 +625,7 @@ namespace DazzleUI2.Demo
                 {
                     System.Threading.Thread.Sleep(40);
                     byte[] buffer = new byte[config.ConfigMy.CHUNCKED_SIZE];
-                    this.ws.Read(buffer, 0, (int)config.ConfigMy.CHUNCKED_SIZE);
+                    this.ws.Read(buffer, 0, config.ConfigMy.CHUNCKED_SIZE);
                     if (this.websocket.State != WebSocketState.Open)
                     {
                         break;
