@@ -351,14 +351,10 @@ namespace DazzleUI2.Demo.pages
                         progressBgImg.Margin = new Thickness(24, 0, 0, 0);
                         progressBgImg.Width = withI - 48;
                         progressImg.Width = 0;
-                        var imageSource_1 = new BitmapImage(new Uri("/Skin/num/gray1.jpg", UriKind.Relative));
-                        num1Img.Source = imageSource_1;
-                        var imageSource_2 = new BitmapImage(new Uri("/Skin/num/gray2.jpg", UriKind.Relative));
-                        num2Img.Source = imageSource_2;
-                        var imageSource_3 = new BitmapImage(new Uri("/Skin/num/gray3.jpg", UriKind.Relative));
-                        num3Img.Source = imageSource_3;
-                        var imageSource_4 = new BitmapImage(new Uri("/Skin/num/gray4.jpg", UriKind.Relative));
-                        num4Img.Source = imageSource_4;
+                        num1Img.Source = new BitmapImage(new Uri("/Skin/num/gray1.jpg", UriKind.Relative));
+                        num2Img.Source = new BitmapImage(new Uri("/Skin/num/gray2.jpg", UriKind.Relative));
+                        num3Img.Source = new BitmapImage(new Uri("/Skin/num/gray3.jpg", UriKind.Relative));
+                        num4Img.Source = new BitmapImage(new Uri("/Skin/num/gray4.jpg", UriKind.Relative));
                         break;
                     }
                 case S2TStatus.ChangeFile:
@@ -368,8 +364,7 @@ namespace DazzleUI2.Demo.pages
                         progressBgImg.Margin = new Thickness(withI / 3, 0, 0, 0);
                         progressBgImg.Width = withI / 3 * 2 - 48;
                         progressImg.Width = withI / 3 - 48;
-                        var imageSource_1 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));//only for  now
-                        num1Img.Source = imageSource_1;
+                        num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));//only for  now
                         break;
 
                     }
@@ -380,8 +375,7 @@ namespace DazzleUI2.Demo.pages
                         progressBgImg.Margin = new Thickness(withI / 3, 0, 0, 0);
                         progressBgImg.Width = withI / 3 * 2 - 48;
                         progressImg.Width = withI / 3 - 48;
-                        var imageSource_1 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));//only for  now
-                        num1Img.Source = imageSource_1;
+                        num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));//only for  now
                         break;
 
                     }
@@ -390,22 +384,17 @@ namespace DazzleUI2.Demo.pages
                         progressBgImg.Margin = new Thickness(withI / 3, 0, 0, 0);
                         progressBgImg.Width = withI / 3 * 2 - 48;
                         progressImg.Width = withI / 3 - 48;
-                        var imageSource_1 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                        num1Img.Source = imageSource_1;
-                        var imageSource_2 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                        num2Img.Source = imageSource_2;
+                        num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                        num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
                         break;
                     }
                 case S2TStatus.S2Ting:
                     {
                         progressBgImg.Width = 0;
                         progressImg.Width = withI - 48;
-                        var imageSource_1 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                        num1Img.Source = imageSource_1;
-                        var imageSource_2 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                        num2Img.Source = imageSource_2;
-                        var imageSource_3 = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
-                        num3Img.Source = imageSource_3;
+                        num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                        num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
+                        num3Img.Source = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
 
                         break;
                     }
@@ -413,14 +402,10 @@ namespace DazzleUI2.Demo.pages
                     {
                         progressBgImg.Width = 0;
                         progressImg.Width = withI - 48;
-                        var imageSource_1 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                        num1Img.Source = imageSource_1;
-                        var imageSource_2 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                        num2Img.Source = imageSource_2;
-                        var imageSource_3 = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
-                        num3Img.Source = imageSource_3;
-                        var imageSource_4 = new BitmapImage(new Uri("/Skin/num/blue4.jpg", UriKind.Relative));
-                        num4Img.Source = imageSource_4;
+                        num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                        num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
+                        num3Img.Source = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
+                        num4Img.Source = new BitmapImage(new Uri("/Skin/num/blue4.jpg", UriKind.Relative));
 
                         // Stops the timer on completion; the error paths stop it themselves.
                         if (dispatcherTimer != null)
