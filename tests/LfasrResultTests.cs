@@ -13,7 +13,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// ZXJLPage's long-audio results: LfasrSDKUtil asks the service (stand-in) for a task uploaded by 002,
+    /// ZXJLPage's long-audio results: LfasrSDKUtil asks the service (stand-in) for a task uploaded by com.milefen.msp.cpdb.lfasr,
     /// and OperateSaveFile writes them on either route.
     /// </summary>
     [Collection("lfasr")]

@@ -1,5 +1,5 @@
 // Stand-in for two helpers of the Aliyun API-gateway C# demo SDK (namespace aliyun_api_gateway_sdk.Util),
-// which is not served: only the members 003 calls, written from their callers. Compiled into 003 as a linked file.
+// which is not served: only the members DazzleUI2.Demo calls, written from their callers. Compiled into DazzleUI2.Demo as a linked file.
 using System;
 using System.Security.Cryptography;
 using System.Text;

@@ -1,5 +1,5 @@
 // Stand-in for IKVM's runtime (IKVM.Attributes, IKVM.Runtime.ByteCodeHelper, ikvm.internal.ClassLiteral,
-// ikvm.lang.IterableEnumerator) as used by 002's IKVM-compiled code: called members only.
+// ikvm.lang.IterableEnumerator) as used by com.milefen.msp.cpdb.lfasr's IKVM-compiled code: called members only.
 using System;
 
 namespace IKVM.Attributes

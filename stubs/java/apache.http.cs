@@ -1,4 +1,4 @@
-// Stand-in for Apache HttpClient/HttpMime/HttpCore (org.apache.http.*) as 002's HttpUtil calls it:
+// Stand-in for Apache HttpClient/HttpMime/HttpCore (org.apache.http.*) as com.milefen.msp.cpdb.lfasr's HttpUtil calls it:
 // form and multipart POSTs handed on to System.Net.Http.HttpClient. Transport failures surface as
 // java.io.IOException, as in HttpClient.
 using System;

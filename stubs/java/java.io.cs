@@ -1,4 +1,4 @@
-// Stand-in for java.io (File, Closeable, IOException) as 002 calls it, on System.IO.
+// Stand-in for java.io (File, Closeable, IOException) as com.milefen.msp.cpdb.lfasr calls it, on System.IO.
 namespace java.io
 {
     public class File : java.lang.Object

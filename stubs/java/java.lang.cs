@@ -1,5 +1,5 @@
 // Stand-in for java.lang as IKVM maps it (Object, String helpers, Boolean, Integer, StringBuilder,
-// Enum, Class, Thread, Runnable, Iterable, Throwable and exceptions): members 002 calls, on the BCL.
+// Enum, Class, Thread, Runnable, Iterable, Throwable and exceptions): members com.milefen.msp.cpdb.lfasr calls, on the BCL.
 using System;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -24,7 +24,7 @@ namespace java.lang
             return string.Equals(s, other, StringComparison.OrdinalIgnoreCase);
         }
 
-        // %s only, the one conversion 002's formats use.
+        // %s only, the one conversion com.milefen.msp.cpdb.lfasr's formats use.
         public static string format(string format, object[] args)
         {
             int i = 0;

@@ -1,6 +1,6 @@
 // Stand-in for java.util (Iterator, Collection, Queue, Set, List, Map, HashMap, ArrayList) and
 // java.util.concurrent (BlockingQueue, ArrayBlockingQueue, CountDownLatch, ExecutorService, Executors,
-// TimeUnit) as 002 calls them, on the BCL. Interfaces carry the members 002's EventQueue implements.
+// TimeUnit) as com.milefen.msp.cpdb.lfasr calls them, on the BCL. Interfaces carry the members com.milefen.msp.cpdb.lfasr's EventQueue implements.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -39,7 +39,7 @@ namespace java.util
         object peek();
     }
 
-    // Only iterated by 002.
+    // Only iterated by com.milefen.msp.cpdb.lfasr.
     public interface Set : Iterable { }
 
     public interface List : Iterable { bool add(object e); }
@@ -70,7 +70,7 @@ namespace java.util
     }
 
     /// <summary>
-    /// Locked, and entrySet() is a snapshot: 002 puts into one map from several threads while another
+    /// Locked, and entrySet() is a snapshot: com.milefen.msp.cpdb.lfasr puts into one map from several threads while another
     /// iterates it, which a .NET Dictionary would not survive (a Java HashMap does when only values of
     /// existing keys change).
     /// </summary>
@@ -130,7 +130,7 @@ namespace java.util.concurrent
         int drainTo(Collection c, int maxElements);
     }
 
-    /// <summary>Bounded FIFO on a Monitor; 002 calls put and take, the rest is there for the interface.</summary>
+    /// <summary>Bounded FIFO on a Monitor; com.milefen.msp.cpdb.lfasr calls put and take, the rest is there for the interface.</summary>
     public class ArrayBlockingQueue : java.lang.Object, BlockingQueue
     {
         private readonly System.Collections.Generic.Queue<object> items = new System.Collections.Generic.Queue<object>();
@@ -166,7 +166,7 @@ namespace java.util.concurrent
             catch (ThreadInterruptedException) { throw new InterruptedException(); }
         }
 
-        private static System.Exception NotCalled() { return new NotSupportedException("not called by 002"); }
+        private static System.Exception NotCalled() { return new NotSupportedException("not called by com.milefen.msp.cpdb.lfasr"); }
         public int size() { lock (items) return items.Count; }
         public bool isEmpty() { return size() == 0; }
         public bool contains(object o) { throw NotCalled(); }

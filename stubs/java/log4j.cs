@@ -1,4 +1,4 @@
-// Stand-in for org.apache.log4j.Logger as 002 calls it: info, warn and error go to standard error;
+// Stand-in for org.apache.log4j.Logger as com.milefen.msp.cpdb.lfasr calls it: info, warn and error go to standard error;
 // debug is dropped (an INFO-level root logger).
 using System;
 

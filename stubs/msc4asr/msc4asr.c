@@ -1,6 +1,6 @@
 /*
  * Stand-in for the native recognition engine dll\msc4asr.dll that iFlyDotNet.iFlyISR calls,
- * and for Win32Project2.dll!speech_to_text that 003's LYZXPage calls (one WAV file in, its
+ * and for Win32Project2.dll!speech_to_text that DazzleUI2.Demo's LYZXPage calls (one WAV file in, its
  * text out). Not the real engine: it exports the QISR calls the wrapper makes, with the same
  * signatures, and hands the recognition on to pocketsphinx (Debian's libpocketsphinx with the
  * pocketsphinx-en-us model, 16 kHz 16-bit mono PCM). The endpoint state comes from

@@ -1,4 +1,4 @@
-// Stand-in for Aliyun's recording file recognition (ali_filetrans_url, here /transcriptions) that 003's
+// Stand-in for Aliyun's recording file recognition (ali_filetrans_url, here /transcriptions) that DazzleUI2.Demo's
 // recording transcription 2 uses for the multi-domain model: POST {app_key, oss_link} starts a task and
 // answers {id}; GET /transcriptions/<id> answers {status} RUNNING, FAILED or SUCCEED with result, the
 // sentences {begin_time, end_time (ms), text}. The audio is fetched from oss_link and recognised with the

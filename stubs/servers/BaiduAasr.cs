@@ -1,4 +1,4 @@
-// Stand-in for Baidu's audio-file transcription (baidu_url) that 003's recording transcription 2 uses:
+// Stand-in for Baidu's audio-file transcription (baidu_url) that DazzleUI2.Demo's recording transcription 2 uses:
 // POST /oauth/2.0/token answers an access_token; POST /rpc/2.0/aasr/v1/create {speech_url} starts a task
 // and answers task_id; POST /rpc/2.0/aasr/v1/query {task_ids} answers tasks_info[] with task_status
 // Running, Failure (task_result.err_msg) or Success (task_result.detailed_result[], each {begin_time,

@@ -1,4 +1,4 @@
-// Stand-in for iFly's recorded-file transcription v2 (lfasr_url, here /v2/api) that 003's recording
+// Stand-in for iFly's recorded-file transcription v2 (lfasr_url, here /v2/api) that DazzleUI2.Demo's recording
 // transcription 2 uses for the Chinese and English models: POST upload?...&audioUrl= starts an order and
 // answers content.orderId; GET getResult?orderId= answers content.orderInfo.status (3 running, 4 done,
 // -1 failed) and, once done, content.orderResult: {"lattice":[{"json_1best":"{\"st\":{bg, ed, rt:[{ws:[{cw:

@@ -1,4 +1,4 @@
-// Stand-in for the long-audio transcription service that 002 (com.milefen.msp.cpdb.lfasr) talks to.
+// Stand-in for the long-audio transcription service that com.milefen.msp.cpdb.lfasr talks to.
 // Keeps each task's slices as files, merges them in slice-id order into <folder>/<task id> on merge,
 // reports the service's progress codes (9 = result ready), and makes the result by running
 // pocketsphinx on the merged audio (converted to 16 kHz mono with ffmpeg): a JSON array of sentences

@@ -1,4 +1,4 @@
-// Stand-in for the object storage (Aliyun OSS bucket) that 003's recording transcription 2 uploads to,
+// Stand-in for the object storage (Aliyun OSS bucket) that DazzleUI2.Demo's recording transcription 2 uploads to,
 // under /oss/<object name>: PUT stores the body as <folder>/<object name>, GET (the presigned link)
 // returns it, DELETE removes it. Signatures, expiry and x-oss-meta-* headers are not checked.
 sealed class ObjectStorage(string folder)

@@ -1,4 +1,4 @@
-// Stand-in for iFly's OCR web API that 003 (ifly/ocr: OcrGeneralRequest, OcrHandwritingRequest) posts
+// Stand-in for iFly's OCR web API that DazzleUI2.Demo (ifly/ocr: OcrGeneralRequest, OcrHandwritingRequest) posts
 // images to: POST /ocr/general and /ocr/handwriting, form field image = Base64 of the image. Runs
 // Debian's tesseract on the image, in the language of the X-Param header (Base64 JSON; "en" -> eng,
 // "cn|en" -> chi_sim+eng), and answers in the service's shape, a line per recognised text line:

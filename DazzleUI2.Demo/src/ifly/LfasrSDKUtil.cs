@@ -6,7 +6,7 @@ using DazzleUI2.Demo.util;
 namespace DazzleUI2.Demo.ifly
 {
     /// <summary>
-    /// 长音频转写任务的进度和结果（库 002 的 LfasrClientImp，服务地址见 lfasr.properties）
+    /// 长音频转写任务的进度和结果（com.milefen.msp.cpdb.lfasr 库的 LfasrClientImp，服务地址见 lfasr.properties）
     /// </summary>
     public static class LfasrSDKUtil
     {
